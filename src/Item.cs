@@ -10,7 +10,8 @@ public class Item
     public enum ItemType
     {
         thrown,
-        used
+        used,
+        Hypnotee
     }
     
     public GameObject spawnedObjectPrefab;
