@@ -60,7 +60,7 @@ public class Inventory : MonoBehaviour
 
 		while (t)
 		{
-			currentItem = (Item)Utils.PickRandom(listing.items);
+			currentItem = Utils.PickRandom(listing.items);
 			yield return new WaitForSeconds(toggleInterval);
 		}
 

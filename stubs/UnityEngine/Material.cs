@@ -30,7 +30,12 @@ namespace UnityEngine
 			shader = source.shader;
 			colors = new Dictionary<string, Color>(source.colors);
 			textures = new Dictionary<string, Texture>(source.textures);
+			mainTextureScale = source.mainTextureScale;
+			mainTextureOffset = source.mainTextureOffset;
 		}
+
+		public Vector2 mainTextureScale = Vector2.one;
+		public Vector2 mainTextureOffset;
 
 		public Color color
 		{
