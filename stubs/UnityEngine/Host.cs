@@ -241,7 +241,36 @@ namespace UnityEngine
 			pending.Clear();
 			foreach (MonoBehaviour mb in waking)
 				if (!mb.awoken && mb.Alive)
+				{
+					Fill(mb, typeof(MonoBehaviour), 0);
 					mb.Wake();
+				}
+		}
+
+		// What Unity's deserializer does for scene and instantiated scripts: a null serialized string,
+		// list, array or [Serializable] object comes out empty or as a new default instance.
+		static void Fill(object o, Type stop, int depth)
+		{
+			for (Type t = o.GetType(); t != stop && t != null; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!IsSerialized(f) || typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsValueType)
+						continue;
+					object v = f.GetValue(o);
+					if (v == null)
+					{
+						Type ft = f.FieldType;
+						if (ft == typeof(string))
+							v = "";
+						else if (ft.IsArray)
+							v = Array.CreateInstance(ft.GetElementType(), 0);
+						else if (depth < 7 && ft.GetConstructor(Type.EmptyTypes) != null)
+							v = Activator.CreateInstance(ft);
+						f.SetValue(o, v);
+					}
+					if (v != null && !(v is string) && !(v is IList) && depth < 7)
+						Fill(v, typeof(object), depth + 1);
+				}
 		}
 
 		public static IEnumerable<T> Live<T>()
