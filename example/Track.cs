@@ -182,6 +182,7 @@ public static partial class Scenes
 		prefabs["missile"] = Host.Prefab("Missile", go =>
 		{
 			go.tag = "Missile";
+			go.transform.position = new Vector3(0, 1, 4);
 			go.layer = LayerMask.NameToLayer("Item");
 			Rigidbody rb = go.AddComponent<Rigidbody>();
 			rb.useGravity = false;
@@ -206,6 +207,7 @@ public static partial class Scenes
 		});
 		prefabs["goo"] = Host.Prefab("Goo Projectile", go =>
 		{
+			go.transform.position = new Vector3(1.5f, 0.5f, 0);
 			go.layer = LayerMask.NameToLayer("Item");
 			go.AddComponent<Rigidbody>();
 			go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
@@ -269,20 +271,20 @@ public static partial class Scenes
 		GameObject confetti = Make("Confetti");
 		Emitter("Confetti", confetti.transform, true).emit = true;
 		screen.confetti = confetti;
-		screen.rankIcons = new TournamentResultScreen.RankNumber[4];
-		// Podium spots for the first four, and one plain spot for a fifth car.
+		screen.rankIcons = new TournamentResultScreen.RankNumber[3];
+		// Podium spots for the first three, and plain spots for the others.
 		float[] xs = { 0, -4, 4, -8, 8 };
 		for (int i = 0; i < 5; i++)
 		{
 			GameObject spot = Make("Podium " + i, "StartLocation");
 			spot.transform.position = new Vector3(xs[i], 4, 0);
 			StartPosition sp = spot.AddComponent<StartPosition>();
-			sp.type = i < 4 ? StartPositionType.podium : StartPositionType.normal;
+			sp.type = i < 3 ? StartPositionType.podium : StartPositionType.normal;
 			sp.rank = i;
-			if (i < 4)
+			if (i < 3)
 			{
 				TournamentResultScreen.RankNumber rn = new TournamentResultScreen.RankNumber();
-				rn.element2D = "RESULT_NUMBER_" + (i + 1);
+				rn.element2D = "RANK_" + (i + 1);
 				rn.cup = Icon("Cup " + i, screen.transform, "cup_" + (i + 1), new Rect(380 + 60 * i, 60, 50, 50));
 				rn.cup.alpha = 0;
 				rn.flash = Icon("Flash " + i, screen.transform, "flash", new Rect(370 + 60 * i, 50, 70, 70));

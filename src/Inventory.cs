@@ -6,6 +6,8 @@ using System.Collections;
 /// </summary>
 public class Inventory : MonoBehaviour
 {
+	// Not serialized, so it stays null until something is picked up.
+	[System.NonSerialized]
 	public Item currentItem;
 	// Set while riding the rocket; no pick-ups then.
 	public bool blockPickup = false;
