@@ -51,11 +51,13 @@ public static partial class Scenes
 		Course(c);
 		Items(c);
 
-		// A ramp on the second straight, its exit trigger at the top.
-		Vector3 rampAt = Vector3.Lerp(c[2], c[3], 0.5f);
-		GameObject ramp = Solid("Ramp", "Road", rampAt + new Vector3(0, -0.1f, 0), new Vector3(10, 1, 10), Quaternion.Euler(-6, 0, 0));
+		// A ramp on the long back straight, its exit trigger at the top.
+		Vector3 rampAt = Vector3.Lerp(c[4], c[5], 0.5f);
+		Quaternion rampHeading = Quaternion.LookRotation(c[5] - c[4]);
+		GameObject ramp = Solid("Ramp", "Road", rampAt + new Vector3(0, -0.1f, 0), new Vector3(10, 1, 10), rampHeading * Quaternion.Euler(-6, 0, 0));
 		ramp.AddComponent<Ramp>();
-		Solid("RampExit", "CarTrigger", rampAt + new Vector3(0, 1.5f, 5.5f), new Vector3(10, 3, 1), Quaternion.identity, true).AddComponent<RampExitTrigger>();
+		GameObject exit = Solid("RampExit", "CarTrigger", rampAt + rampHeading * new Vector3(0, 1.5f, 5.5f), new Vector3(10, 3, 1), rampHeading, true);
+		exit.AddComponent<RampExitTrigger>().landingBoostPower = 1.2f;
 
 		GameObject water = Make("Water", "InteractiveWater");
 		water.transform.position = new Vector3(0, -0.15f, 0);

@@ -2,9 +2,10 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Drives an AI kart along the track curve: steers toward a point lookAhead units ahead and eases
-/// off the throttle in sharp turns. A held item is used after a random wait, once the item's
-/// AICondition holds. Acts only on cars configured as AI.
+/// Drives an AI kart along the track curve: steers toward a point lookAhead units ahead, eases off
+/// the throttle while steering and brakes when the road brakeLookAhead units ahead turns sharply.
+/// A held item is used after a random wait, once the item's AICondition holds. Acts only on cars
+/// configured as AI.
 /// </summary>
 public class AIDriver : DriverInput
 {
@@ -15,6 +16,11 @@ public class AIDriver : DriverInput
 	
 	//throttle at full steering
 	public float cornerThrottle = 0.6f;
+	
+	//speed allowed into a turn of 0 and of 90 degrees ahead; above it the kart brakes
+	public float brakeLookAhead = 25.0f;
+	public float straightSpeed = 40.0f;
+	public float cornerSpeed = 12.0f;
 	
 	//item wait used when the item's controller leaves its own unset (-1)
 	public float minWait = 1.0f;
@@ -41,7 +47,11 @@ public class AIDriver : DriverInput
 		
 		float steer = Mathf.Clamp(Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg / fullSteerAngle, -1.0f, 1.0f);
 		controls.steeringInput = steer;
-		controls.motorInput = Mathf.Lerp(1.0f, cornerThrottle, Mathf.Abs(steer));
+		
+		Vector3 roadAhead = curve.Derivative(position.curveTime + brakeLookAhead / curve.length);
+		float turn = Vector3.Angle(Utils.FlattenY(transform.forward), Utils.FlattenY(roadAhead));
+		float allowed = Mathf.Lerp(straightSpeed, cornerSpeed, turn / 90.0f);
+		controls.motorInput = controls.speed > allowed ? -1.0f : Mathf.Lerp(1.0f, cornerThrottle, Mathf.Abs(steer));
 		
 		if (!holdingItem && inventory.currentItem != null && !inventory.isToggling)
 		{

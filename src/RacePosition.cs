@@ -16,7 +16,7 @@ public class RacePosition : MonoBehaviour
 	//seconds upside down, or pressing on without moving, before the car counts as crashed
 	public float upsideDownTime = 1.0f;
 	public float stuckTime = 3.0f;
-	public float stuckSpeed = 0.5f;
+	public float stuckSpeed = 2.0f;
 	
 	//samples per curve segment when finding the car on the curve
 	public int curveSamples = 8;
@@ -79,22 +79,14 @@ public class RacePosition : MonoBehaviour
 		}
 	}
 	
-	// At least half of the wheels touch the ground.
+	// At least half of the wheels touched the ground in the last physics step; true until the
+	// wheels first report.
+	private bool _mostlyGrounded = true;
 	public bool mostlyGrounded
 	{
 		get
 		{
-			int count = 0;
-			
-			foreach (WheelControl w in wheels)
-			{
-				if (w.grounded)
-				{
-					count++;
-				}
-			}
-			
-			return wheels.Count > 0 && count * 2 >= wheels.Count;
+			return _mostlyGrounded;
 		}
 	}
 	
@@ -173,6 +165,21 @@ public class RacePosition : MonoBehaviour
 		}
 		
 		_currentRank = rank;
+	}
+	
+	void FixedUpdate()
+	{
+		int count = 0;
+		
+		foreach (WheelControl w in wheels)
+		{
+			if (w.grounded)
+			{
+				count++;
+			}
+		}
+		
+		_mostlyGrounded = wheels.Count > 0 && count * 2 >= wheels.Count;
 	}
 	
 	void UpdateCrash()
