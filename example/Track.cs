@@ -153,6 +153,9 @@ public static partial class Scenes
 		goo.type = Item.ItemType.thrown;
 		goo.oddsPerRank = new List<float> { 0.6f, 0.3f, 0.2f, 0.2f };
 		listing.items = new List<Item> { rocket, missile, goo };
+		// Offered only while the next racer is no farther than this: at any distance on these courses.
+		foreach (Item item in listing.items)
+			item.minimumDistanceToNextRacer = 1000;
 
 		// A row of pick-ups across the course after the first and the fifth corner.
 		foreach (int i in new[] { 1, 5 })
@@ -274,12 +277,15 @@ public static partial class Scenes
 		Emitter("Confetti", confetti.transform, true).emit = true;
 		screen.confetti = confetti;
 		screen.rankIcons = new TournamentResultScreen.RankNumber[3];
-		// Podium spots for the first three, and plain spots for the others.
+		// Podium spots above the three steps (the winner's the highest), plain spots on the stage.
 		float[] xs = { 0, -4, 4, -8, 8 };
 		for (int i = 0; i < 5; i++)
 		{
+			float step = i < 3 ? 1.5f - 0.5f * i : 0;
+			if (i < 3)
+				Solid("Step " + i, "Road", new Vector3(xs[i], step / 2, 0), new Vector3(3.5f, step, 3.5f), Quaternion.identity);
 			GameObject spot = Make("Podium " + i, "StartLocation");
-			spot.transform.position = new Vector3(xs[i], 4, 0);
+			spot.transform.position = new Vector3(xs[i], i < 3 ? 4 : 0.3f, 0);
 			StartPosition sp = spot.AddComponent<StartPosition>();
 			sp.type = i < 3 ? StartPositionType.podium : StartPositionType.normal;
 			sp.rank = i;
@@ -292,7 +298,7 @@ public static partial class Scenes
 				rn.flash = Icon("Flash " + i, screen.transform, "flash", new Rect(370 + 60 * i, 50, 70, 70));
 				rn.flash.alpha = 0;
 				GameObject attach = Make("Attach " + i);
-				attach.transform.position = new Vector3(xs[i], 2.5f, 0);
+				attach.transform.position = new Vector3(xs[i], step + 2.5f, 0);
 				rn.attachpoint = attach.transform;
 				screen.rankIcons[i] = rn;
 			}

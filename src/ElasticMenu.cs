@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// A row of image buttons in the layout element's cells (centred when fewer than its columns);
+// A row of image buttons, one in each of the layout element's cells;
 // the selected one grows on a spring, so it overshoots and wobbles into place.
 public class ElasticMenu : MonoBehaviour
 {
@@ -49,16 +49,13 @@ public class ElasticMenu : MonoBehaviour
 
 	void OnGUI()
 	{
-		int columns = Master2D.GetColumnCount(element2D);
-		Rect first = Master2D.Rectangle(element2D, 0, 0);
-		float shift = (columns - buttons.Count) * first.width * 0.5f;
 		for (int i = 0; i < buttons.Count; i++)
 		{
 			Rect cell = Master2D.Rectangle(element2D, i, 0);
 			Vector2 centre = cell.Center();
 			float w = cell.width * scales[i];
 			float h = cell.height * scales[i];
-			Rect r = new Rect(centre.x + shift - w * 0.5f, centre.y - h * 0.5f, w, h);
+			Rect r = new Rect(centre.x - w * 0.5f, centre.y - h * 0.5f, w, h);
 			if (ButtonManager.DrawImageButton(r, element2D + i, buttons[i], hoverColor))
 				_selection = i;
 		}

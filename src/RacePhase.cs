@@ -34,6 +34,12 @@ public class RacePhase : MonoBehaviour
 		finished = false;
 	}
 	
+	// Leaving the race's scene ends the race for the scenes after it (the podium's karts stand still).
+	void OnDestroy()
+	{
+		inProgress = false;
+	}
+	
 	IEnumerator Start()
 	{
 		hudGUI = GameObject.FindWithTag("HUD").GetComponent<HUDGUI>();

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class Scores : MonoBehaviour
 {
-	private const string levelTag = "_lf";
+	private const string levelTag = "_lf_";
 	public string unlockTextID;
 	private Translator trans;
 	private static List<GameObject> unlockListeners = new List<GameObject>();

@@ -37,7 +37,7 @@ public static class TestGame
 	public static void ToTrackSelection()
 	{
 		Boot();
-		Run("frames 60", "click STARTBUTTON", "frames 60");
+		Run("frames 100", "click STARTBUTTON", "frames 60");
 	}
 
 	// From the start through the menus into a race on the chosen track, until it is in progress.
