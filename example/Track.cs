@@ -57,7 +57,10 @@ public static partial class Scenes
 		GameObject ramp = Solid("Ramp", "Road", rampAt + new Vector3(0, -0.1f, 0), new Vector3(10, 1, 10), rampHeading * Quaternion.Euler(-6, 0, 0));
 		ramp.AddComponent<Ramp>();
 		GameObject exit = Solid("RampExit", "CarTrigger", rampAt + rampHeading * new Vector3(0, 1.5f, 5.5f), new Vector3(10, 3, 1), rampHeading, true);
-		exit.AddComponent<RampExitTrigger>().landingBoostPower = 1.2f;
+		RampExitTrigger rampExit = exit.AddComponent<RampExitTrigger>();
+		rampExit.boostWhenExit = true;
+		rampExit.exitBoostPower = 1.2f;
+		rampExit.landingBoostPower = 1.2f;
 
 		GameObject water = Make("Water", "InteractiveWater");
 		water.transform.position = new Vector3(0, -0.15f, 0);
@@ -150,7 +153,8 @@ public static partial class Scenes
 		Item goo = new Item();
 		goo.spawnedObjectPrefab = itemPrefabs["goo"];
 		goo.icon = Tex("item_goo");
-		goo.type = Item.ItemType.thrown;
+		// The co-driver throws it (DriverAnimation plays "throw" on a Hypnotee).
+		goo.type = Item.ItemType.Hypnotee;
 		goo.oddsPerRank = new List<float> { 0.6f, 0.3f, 0.2f, 0.2f };
 		listing.items = new List<Item> { rocket, missile, goo };
 		// Offered only while the next racer is no farther than this: at any distance on these courses.
@@ -182,6 +186,9 @@ public static partial class Scenes
 			bullet.bulletModelPrefab = rocketModel;
 			bullet.speed = 60;
 			bullet.baseSpeed = 25;
+			// Low enough that the karts it passes are hit (BoostPusher).
+			bullet.height = 0.6f;
+			bullet.minHeight = 0.4f;
 		});
 		GameObject poof = Host.Prefab("Explosion", go => go.AddComponent<ParticleEmitter>().emit = false);
 		prefabs["missile"] = Host.Prefab("Missile", go =>
@@ -208,7 +215,8 @@ public static partial class Scenes
 			decal.transform.localPosition = Vector3.up * 3;
 			decal.AddComponent<Projector>().material = new Material(Shader.Find("Projector/Goo"));
 			Emitter("Bubbles", go.transform, false);
-			go.AddComponent<Goo>();
+			// Strong enough to spin a kart of mass 10 round once.
+			go.AddComponent<Goo>().power = 1000;
 		});
 		prefabs["goo"] = Host.Prefab("Goo Projectile", go =>
 		{
@@ -261,6 +269,8 @@ public static partial class Scenes
 		gui.tournamentResult = Tex("tournament_result");
 		gui.highlight = Tex("highlight");
 		gui.resultNumbers = new[] { Tex("first"), Tex("second"), Tex("third"), Tex("fourth") };
+		// The standings' header shares the race results' three columns: its last one heads the points.
+		gui.tournamentHeaderIds = new[] { "Rank", "Racer", "Points" };
 	}
 
 	static void TournamentResultScene()
@@ -272,7 +282,9 @@ public static partial class Scenes
 		cam.AddComponent<Camera>();
 		Solid("Stage", "Road", new Vector3(0, -0.5f, 0), new Vector3(60, 1, 60), Quaternion.identity);
 		TournamentResultScreen screen = Make("TournamentResult").AddComponent<TournamentResultScreen>();
+		// The screen never plays its fly-in: no offset, so the Menu button and the ranks are in place.
 		screen.buttonFlyIn = new FlyInAnimation();
+		screen.buttonFlyIn.offset = Vector2.zero;
 		GameObject confetti = Make("Confetti");
 		Emitter("Confetti", confetti.transform, true).emit = true;
 		screen.confetti = confetti;

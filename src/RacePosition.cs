@@ -275,7 +275,17 @@ public class RacePosition : MonoBehaviour
 			return lastPassTime < other.lastPassTime;
 		}
 		
-		return DistanceToWaypoint() < other.DistanceToWaypoint();
+		float mine = DistanceToWaypoint();
+		float theirs = other.DistanceToWaypoint();
+		
+		// Side by side on the grid the distances match: the earlier made car goes first, so no
+		// two racers share a rank.
+		if (mine == theirs)
+		{
+			return GetInstanceID() < other.GetInstanceID();
+		}
+		
+		return mine < theirs;
 	}
 	
 	public List<RacePosition> GetOtherCars()

@@ -1,109 +1,268 @@
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class Issue4RaceTests
 {
-	static void Race()
+	static RacePhase Race()
 	{
-		TestGame.Boot();
-		TestGame.Run("frames 100", "click STARTBUTTON", "frames 60", "click PLAY", "frames 60", "click PLAY", "frames 120");
-		for (int i = 0; i < 1000 && !RacePhase.inProgress; i++)
+		return TestGame.Find<RacePhase>();
+	}
+
+	static Waypoint Wp(int i)
+	{
+		return GameObject.Find("Waypoint " + i).GetComponent<Waypoint>();
+	}
+
+	static IEnumerable<RacePosition> Racers()
+	{
+		return GameObject.FindGameObjectsWithTag("Racer").Select(go => go.GetComponent<RacePosition>());
+	}
+
+	// Puts the car, stopped, on a waypoint's trigger (as if it drove there) and runs two frames.
+	static void DriveThrough(GameObject car, int i)
+	{
+		Vector3 at = Wp(i).transform.position;
+		car.rigidbody.position = car.transform.position = new Vector3(at.x, 0.3f, at.z);
+		car.transform.rotation = Wp(i).transform.rotation;
+		car.rigidbody.velocity = Vector3.zero;
+		TestGame.Run("frames 2");
+	}
+
+	[Fact]
+	public void StartSpawnsTheCarsHoldsThemThroughIntroAndCountdownThenRuns()
+	{
+		TestGame.ToTrackSelection();
+		TestGame.Run("click PLAY", "frames 60", "click PLAY");
+		while (TestGame.Player() == null)
 			Host.Frame();
+		TestGame.Run("frames 5");
+		GameObject player = TestGame.Player();
+		Assert.Equal("Kart Red(Clone)", player.name);
+		Assert.Equal(new Vector3(-6, 0, -37), new Vector3(Mathf.Round(player.transform.position.x), 0, Mathf.Round(player.transform.position.z)));
+		Assert.Equal(3, Racers().Count());
+		Assert.All(Racers(), r => Assert.True(r.transform.position.x < -5 && r.transform.position.x > -12));
+		Assert.Empty(GameObject.FindGameObjectsWithTag("StartLocation"));
+
+		// The intro blocks pause; the held throttle does nothing until the race runs.
+		Assert.True(TestGame.Find<CameraIntroPhase>().blockPause);
+		TestGame.Run("key Pause", "axis Vertical 1");
+		Assert.False(Pause.paused);
+		string seen = "";
+		while (!RacePhase.inProgress && Time.time < 30)
+		{
+			Host.Frame();
+			seen += TestGame.Screen();
+		}
 		Assert.True(RacePhase.inProgress);
+		Assert.False(TestGame.Find<CameraIntroPhase>().blockPause);
+		Assert.True(Camera.main.GetComponent<CameraControl>().currentScript is CameraFollowPlayer);
+		Assert.Contains("label \"3\"", seen);
+		Assert.Contains("label \"2\"", seen);
+		Assert.Contains("label \"1\"", seen);
+		Assert.DoesNotContain("icon Rank", seen);
+		Assert.True(player.transform.position.x < -4.5f);
+
+		string screen = TestGame.Run("frames 60", "screen");
+		Assert.Contains("icon Rank [Textures/ranks] frame 0 alpha 1.00", screen);
+		Assert.Contains("icon Seconds1 [Textures/digits] frame 1", screen);
+		Assert.True(player.transform.position.x > -4);
+		Assert.DoesNotContain(Host.log, l => l.StartsWith("Error"));
 	}
 
 	[Fact]
-	public void Scratch4()
+	public void AxesDriveAndSteerJumpLiftsBrakingSlowsAndRespawnGoesBack()
 	{
-		var o = new System.Text.StringBuilder();
-		TestGame.Boot();
-		TestGame.Run("frames 100", "click STARTBUTTON", "frames 60", "click PLAY", "frames 60", "click PLAY", "frames 20");
-		o.Append(TestGame.Run("cars", "screen"));
-		o.Append("blockPause " + TestGame.Find<CameraIntroPhase>().blockPause + " cam " + Camera.main.transform.position + "\n");
-		o.Append(TestGame.Run("key Pause", "frames 2"));
-		o.Append("paused " + Pause.paused + " controls " + TestGame.Find<Controls>().enabled + "\n");
-		o.Append(TestGame.Run("axis Vertical 1"));
-		for (int i = 0; i < 400 && !RacePhase.inProgress; i++) { Host.Frame(); if (i % 20 == 0) o.Append(i + " " + TestGame.Run("screen").Replace("\n", "|") + " cam " + Camera.main.transform.position + " blk " + TestGame.Find<CameraIntroPhase>().blockPause + "\n"); }
-		o.Append(TestGame.Run("cars", "screen"));
-		for (int i = 0; i < 8; i++) o.Append(TestGame.Run("frames 5", "screen").Split('\n').Where(l => l.Contains("Rank")).FirstOrDefault() + "\n");
-		o.Append(TestGame.Run("cars"));
-		GameObject p = TestGame.Player();
-		RacePosition rp = p.GetComponent<RacePosition>();
-		p.GetComponent<VehicleSetup>().controlType = CarControlType.AI;
-		while (rp.currentLap == 1) Host.Frame();
-		o.Append(TestGame.Run("screen", "sounds"));
-		o.Append(TestGame.Run("frames 100", "screen"));
-		o.Append(string.Join("\n", Host.log.Where(l => !l.StartsWith("Log"))));
-		File.WriteAllText("/tmp/art4/out4.txt", o.ToString());
+		TestGame.ToRace();
+		GameObject player = TestGame.Player();
+		TestGame.Run("axis Vertical 1", "frames 100");
+		Assert.True(player.rigidbody.velocity.magnitude > 8);
+		Assert.InRange(player.transform.position.z, -38, -36);
+
+		TestGame.Run("key Jump", "frames 15");
+		Assert.True(player.transform.position.y > 1);
+		TestGame.Run("frames 30");
+		Assert.True(player.GetComponent<RacePosition>().mostlyGrounded);
+
+		float speed = player.rigidbody.velocity.magnitude;
+		TestGame.Run("axis Vertical -1", "frames 30");
+		Assert.True(player.GetComponentsInChildren<WheelControl>().Last().braking);
+		Assert.True(player.rigidbody.velocity.magnitude < speed - 2);
+
+		TestGame.Run("axis Vertical 1", "axis Horizontal 1", "frames 50", "axis Horizontal 0");
+		Assert.True(player.transform.forward.z < -0.5f);
+
+		TestGame.Run("axis Vertical 0", "key Respawn", "frames 60");
+		Assert.Equal(new Vector3(0, 0, -40), Utils.FlattenY(player.transform.position));
+		Assert.Equal(Wp(1), player.GetComponent<RacePosition>().currentWaypoint);
 	}
 
 	[Fact]
-	public void Scratch3()
+	public void AIKartsDriveTheCourseLapAfterLap()
 	{
-		var o = new System.Text.StringBuilder();
-		Race();
-		o.Append(TestGame.Run("frames 60", "key Pause", "frames 5", "screen"));
-		o.Append("paused " + Pause.paused + " t " + Time.time + "\n");
-		o.Append(TestGame.Run("frames 50"));
-		o.Append("paused " + Pause.paused + " t " + Time.time + "\n");
-		o.Append(TestGame.Run("click BACK_TO_GAME", "frames 5", "screen"));
-		o.Append("paused " + Pause.paused + " t " + Time.time + "\n");
-		o.Append(TestGame.Run("click HELP_ICON", "frames 5", "screen"));
-		o.Append("paused " + Pause.paused + " t " + Time.time + "\n");
-		o.Append(TestGame.Run("click HUD_EXIT_GAME", "frames 5", "screen"));
-		o.Append("paused " + Pause.paused + "\n");
-		o.Append(TestGame.Run("click BUTTON_RIGHT", "frames 5", "screen"));
-		o.Append("paused " + Pause.paused + "\n");
-		o.Append(TestGame.Run("click EXIT_ICON", "frames 5", "screen"));
-		o.Append("paused " + Pause.paused + "\n");
-		o.Append(TestGame.Run("click SOUND_ICON", "frames 5", "screen", "sounds"));
-		o.Append("audio " + GameSettings.audioMode + "\n");
-		o.Append(TestGame.Run("click FULLSCREEN_ICON", "frames 5", "screen"));
-		o.Append("full " + Screen.fullScreen + " " + Screen.width + "\n");
-		o.Append(TestGame.Run("click BUTTON_LEFT", "frames 60", "screen"));
-		o.Append("paused " + Pause.paused + "\n");
-		o.Append(string.Join("\n", Host.log.Where(l => !l.StartsWith("Log"))));
-		File.WriteAllText("/tmp/art4/out3.txt", o.ToString());
+		TestGame.ToRace();
+		TestGame.Run("frames 3000");
+		Assert.All(Racers(), r => Assert.True(r.currentLap >= 2));
+		string[] racers = TestGame.Run("cars").Split('\n').Where(l => l.Contains(" Racer ")).ToArray();
+		Assert.Equal(3, racers.Length);
+		Assert.All(racers, l => Assert.Matches("lap [23]$", l));
 	}
 
 	[Fact]
-	public void Scratch2()
+	public void ProgressRanksLapsAndTheHudFollowTheRace()
 	{
-		var o = new System.Text.StringBuilder();
-		Race();
-		GameObject p = TestGame.Player();
-		RacePosition rp = p.GetComponent<RacePosition>();
-		o.Append(TestGame.Run("axis Vertical 1", "frames 100", "cars"));
-		o.Append("wp " + rp.previousWaypoint.name + " -> " + rp.currentWaypoint.name + "\n");
-		o.Append(TestGame.Run("key Jump"));
-		for (int i = 0; i < 40; i++) { Host.Frame(); if (i % 4 == 0) o.Append("y " + p.transform.position.y + " grounded " + rp.mostlyGrounded + "\n"); }
-		o.Append(TestGame.Run("frames 50", "cars", "sounds"));
-		o.Append(TestGame.Run("key Respawn", "frames 10", "screen", "frames 40", "cars", "frames 60", "cars", "screen"));
-		o.Append("wp " + rp.previousWaypoint.name + " -> " + rp.currentWaypoint.name + "\n");
-		// flip
-		p.transform.rotation = Quaternion.Euler(0, 0, 180);
-		p.transform.position += Vector3.up * 2;
-		for (int i = 0; i < 30; i++) { TestGame.Run("frames 20"); o.Append(TestGame.Run("cars").Split('\n')[0] + " up " + p.transform.up.y + " crashed " + rp.crashed + "\n"); }
-		o.Append(string.Join("\n", Host.log.Where(l => !l.StartsWith("Log"))));
-		File.WriteAllText("/tmp/art4/out2.txt", o.ToString());
+		TestGame.ToRace();
+		GameObject player = TestGame.Player();
+		RacePosition pos = player.GetComponent<RacePosition>();
+		Assert.Equal(new[] { 1, 2, 3, 4 }, Racers().Append(pos).Select(r => r.currentRank).OrderBy(r => r));
+
+		// Driven back once the others have left the grid: the notice comes after two checks, 2 s apart.
+		TestGame.Run("frames 150", "axis Vertical -1", "frames 60");
+		Assert.DoesNotContain("wrong_way", TestGame.Screen());
+		string screen = TestGame.Run("frames 200", "screen");
+		Assert.Contains("[Textures/wrong_way]", screen);
+		Assert.Contains("[Textures/press_r]", screen);
+		TestGame.Run("axis Vertical 0", "key Respawn", "frames 100");
+
+		player.GetComponent<VehicleSetup>().controlType = CarControlType.AI;
+		while (pos.currentLap == 1 && Time.time < 100)
+			Host.Frame();
+		screen = TestGame.Run("frames 15", "screen");
+		Assert.Equal(2, pos.currentLap);
+		Assert.DoesNotContain("wrong_way", screen);
+		Assert.Contains("label \"Lap 00:", screen);
+		Assert.Contains("icon Lap [Textures/laps] frame 1", screen);
+		Assert.Contains("icon Rank [Textures/ranks] frame " + (pos.currentRank - 1), screen);
+		Assert.Contains("[Textures/minimap]", screen);
+		Assert.Contains("[Textures/dot_player]", screen);
+		Assert.Single(Race().results, r => r.vehicle == player && r.lapTimes.Count == 1);
 	}
 
 	[Fact]
-	public void Scratch()
+	public void LastLapFinishesWithTheResultsTableAndMenuGoesBack()
 	{
-		var o = new System.Text.StringBuilder();
-		Race();
-		o.Append("start time " + Time.time + "\n");
-		TestGame.Player().GetComponent<VehicleSetup>().controlType = CarControlType.AI;
-		int f = 0;
-		while (!RacePhase.finished && f < 20000) { Host.Frame(); f++; if (f % 250 == 0) o.Append(TestGame.Run("cars")); }
-		o.Append("frames " + f + " time " + Time.time + "\n");
-		o.Append(TestGame.Run("frames 5", "screen", "cars"));
-		o.Append("score " + LevelLoadingScreen.score + "\n");
-		o.Append(TestGame.Run("click CENTER_BUTTON", "frames 60", "screen"));
-		o.Append(string.Join("\n", Host.log.Where(l => !l.StartsWith("Log"))));
-		File.WriteAllText("/tmp/art4/out.txt", o.ToString());
+		TestGame.ToRace();
+		Race().laps = 1;
+		GameObject player = TestGame.Player();
+		player.GetComponent<VehicleSetup>().controlType = CarControlType.AI;
+		while (!RacePhase.finished && Time.time < 100)
+			Host.Frame();
+		Assert.True(RacePhase.finished);
+		Assert.True(LevelLoadingScreen.score > 0);
+		string screen = TestGame.Run("frames 400", "screen");
+		Assert.Contains("[Textures/race_result]", screen);
+		List<RaceData> results = Race().results;
+		Assert.True(results.Count(r => r.finished) >= 2);
+		string[] rows = screen.Split('\n');
+		int last = 0;
+		foreach (RaceData rd in results.Where(r => r.finished))
+		{
+			int at = System.Array.FindIndex(rows, l => l.Contains("label \"" + rd.name + "\""));
+			Assert.True(at > last);
+			Assert.Contains("label [Textures/" + rd.icon.name.Split('/').Last() + "]", rows[at - 1]);
+			Assert.Contains(HUD.FormatTime(rd.lastPass), rows[at + 1]);
+			last = at;
+		}
+		TestGame.Run("click CENTER_BUTTON", "frames 60");
+		Assert.Contains("scene: _TrackSelectionScreen", TestGame.Screen());
+	}
+
+	[Fact]
+	public void PauseControlsQuitSoundAndFullscreenIcons()
+	{
+		TestGame.ToRace();
+		TestGame.Run("key Pause", "frames 5");
+		float t = Race().timer.time;
+		string screen = TestGame.Run("frames 20", "screen");
+		Assert.True(Pause.paused);
+		Assert.Equal(t, Race().timer.time);
+		Assert.Contains("button \"Back to the race\"", screen);
+		TestGame.Run("click BACK_TO_GAME", "frames 5");
+		Assert.False(Pause.paused);
+		Assert.DoesNotContain("Back to the race", TestGame.Screen());
+
+		TestGame.Run("click HELP_ICON", "frames 5");
+		Assert.True(Pause.paused);
+		screen = TestGame.Run("click HUD_EXIT_GAME", "frames 5", "screen");
+		Assert.Contains("label \"Quit the race?\"", screen);
+		Assert.Contains("button \"No\"", screen);
+		TestGame.Run("click BUTTON_RIGHT", "frames 5");
+		Assert.False(Pause.paused);
+		Assert.DoesNotContain("Quit the race?", TestGame.Screen());
+
+		TestGame.Run("click SOUND_ICON", "frames 5");
+		Assert.Equal(GameSettings.AudioMode.effectsOnly, GameSettings.audioMode);
+		Assert.Contains("icon Sound [Textures/sound_effects]", TestGame.Screen());
+		TestGame.Run("click FULLSCREEN_ICON", "frames 5");
+		Assert.True(Screen.fullScreen);
+		Assert.Contains("icon FullScreen [Textures/fullscreen]", TestGame.Screen());
+
+		screen = TestGame.Run("click EXIT_ICON", "frames 5", "screen");
+		Assert.True(Pause.paused);
+		Assert.Contains("label \"Quit the race?\"", screen);
+		TestGame.Run("click BUTTON_LEFT", "frames 60");
+		Assert.Contains("scene: _TrackSelectionScreen", TestGame.Screen());
+		Assert.False(Pause.paused);
+	}
+
+	// Waypoints count only in order: the player may skip one, an AI kart none; the first crossing
+	// of the start line begins lap 1, the next ones complete laps, the one before the last pops up
+	// "Final lap!".
+	[Fact]
+	public void WaypointsCountInOrderLenientlyForThePlayerOnly()
+	{
+		TestGame.ToRace();
+		Race().laps = 2;
+		GameObject player = TestGame.Player();
+		RacePosition pos = player.GetComponent<RacePosition>();
+		RacePosition ai = Racers().First();
+		DriveThrough(ai.gameObject, 1);
+		Assert.Equal(Wp(0), ai.currentWaypoint);
+
+		DriveThrough(player, 1);
+		Assert.Equal(Wp(2), pos.currentWaypoint);
+		Assert.Equal(1, pos.currentLap);
+		DriveThrough(player, 4);
+		Assert.Equal(Wp(2), pos.currentWaypoint);
+		for (int i = 3; i <= 8; i += 2)
+			DriveThrough(player, i);
+		Assert.Equal(Wp(8), pos.currentWaypoint);
+		Assert.Equal(1, pos.currentRank);
+		DriveThrough(player, 0);
+		Assert.Equal(2, pos.currentLap);
+		Assert.Contains("label \"Final lap! 00:", TestGame.Screen());
+		Assert.False(RacePhase.finished);
+		for (int i = 1; i <= 8; i++)
+			DriveThrough(player, i);
+		DriveThrough(player, 0);
+		Assert.True(RacePhase.finished);
+		Assert.Equal(player, Race().results[0].vehicle);
+	}
+
+	// Respawn does nothing before the start; a kart left upside down is put back upright at its
+	// previous waypoint after the recovery wait.
+	[Fact]
+	public void RespawnWaitsForTheStartAndCrashRecoveryPutsTheKartBack()
+	{
+		TestGame.ToTrackSelection();
+		TestGame.Run("click PLAY", "frames 60", "click PLAY");
+		while (TestGame.Player() == null)
+			Host.Frame();
+		TestGame.Run("frames 100", "key Respawn", "frames 60");
+		GameObject player = TestGame.Player();
+		Assert.InRange(player.transform.position.x, -6.5f, -4);
+		while (!RacePhase.inProgress)
+			Host.Frame();
+
+		TestGame.Run("axis Vertical 1", "frames 100", "axis Vertical 0");
+		Assert.Equal(Wp(0), player.GetComponent<RacePosition>().previousWaypoint);
+		player.transform.rotation = Quaternion.Euler(0, 90, 180);
+		player.transform.position += Vector3.up;
+		TestGame.Run("frames 100");
+		Assert.True(player.GetComponent<RacePosition>().crashed);
+		TestGame.Run("frames 200");
+		Assert.True(player.transform.up.y > 0.9f);
+		Assert.True(Vector3.Distance(Utils.FlattenY(player.transform.position), new Vector3(0, 0, -40)) < 5);
 	}
 }
