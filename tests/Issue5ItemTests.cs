@@ -149,6 +149,10 @@ public class Issue5ItemTests
 		Put(blue, 28, -40);
 		TestGame.Run("key Use", "frames 1");
 		Assert.Contains("Sounds/rocketeject", TestGame.Run("sounds"));
+		// Its own missile behind it gives the player no warning.
+		player.transform.rotation = Quaternion.LookRotation(Vector3.left);
+		TestGame.Run("frames 1");
+		Assert.Equal(0f, TestGame.Find<HUD>().warningIndicator.alpha);
 		Assert.True(Until(() => Spinning(blue), 100) >= 0);
 		Assert.Empty(Host.Live<Missile>());
 		Assert.Contains(blue.GetComponentInChildren<ToastEffect>().emitters, e => e.emit);
