@@ -215,7 +215,7 @@ public static partial class Scenes
 			decal.transform.localPosition = Vector3.up * 3;
 			decal.AddComponent<Projector>().material = new Material(Shader.Find("Projector/Goo"));
 			Emitter("Bubbles", go.transform, false);
-			// Strong enough to spin a kart of mass 10 round once.
+			// Strong enough to spin a kart of mass 10 right round.
 			go.AddComponent<Goo>().power = 1000;
 		});
 		prefabs["goo"] = Host.Prefab("Goo Projectile", go =>

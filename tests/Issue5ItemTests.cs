@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -83,7 +84,7 @@ public class Issue5ItemTests
 		Item other = new Item { minimumDistanceToNextRacer = 1000f, canBeUsedBy = id == VehicleIdentity.Red ? VehicleIdentity.Blue : VehicleIdentity.Red };
 		ItemListing listing = Listing();
 		listing.items = new List<Item> { near, far, late };
-		// By the odds of each rank; the leader has no one ahead (distance 0), ranks past the list take its last.
+		// By each rank's odds; the leader has no one ahead (distance 0), ranks past the list take its last.
 		for (int rank = 0; rank < 4; rank++)
 			Assert.Same(listing.items[Math.Min(rank, 2)], listing.PickRandom(cars[rank].GetComponent<CarInterface>().vehicleID, cars[rank]));
 		// Behind, an item is offered only while the next racer is no farther than its distance, and to its car.
@@ -103,12 +104,12 @@ public class Issue5ItemTests
 		inv.Use();
 		TestGame.Run("key Use");
 		Assert.Empty(Host.Live<ItemController>());
-		Item held = Give(player, Goo).currentItem;
+		Item held = Give(player, Rocket).currentItem;
 		player.SendMessage("OnTriggerEnter", box);
 		Assert.False(inv.isToggling);
 		Assert.Same(held, inv.currentItem);
-		inv.currentItem = null;
-		inv.blockPickup = true;
+		TestGame.Run("key Use", "frames 5");
+		Assert.Null(inv.currentItem);
 		player.SendMessage("OnTriggerEnter", box);
 		Assert.False(inv.isToggling);
 	}
@@ -159,6 +160,21 @@ public class Issue5ItemTests
 		TestGame.Run("frames 20");
 		Assert.Contains("Sounds/rocketexplode", TestGame.Run("sounds"));
 		Assert.Contains("label \"Direct hit!\"", TestGame.Screen());
+	}
+
+	[Fact]
+	public void MissileWithNothingAheadFollowsTheCourseTillItsTimeout()
+	{
+		TestGame.ToRace();
+		Give(TestGame.Player(), Missile);
+		foreach (GameObject racer in GameObject.FindGameObjectsWithTag("Racer"))
+			Put(racer, -70, 0);
+		TestGame.Run("key Use", "frames 245");
+		Transform missile = Host.Live<Missile>().Single().transform;
+		Assert.InRange(missile.position.x, -60f, 60f);
+		Assert.InRange(missile.position.z, 35f, 45f);
+		TestGame.Run("frames 10");
+		Assert.Empty(Host.Live<Missile>());
 	}
 
 	[Fact]
@@ -227,7 +243,7 @@ public class Issue5ItemTests
 		Assert.True(blue.GetComponent<VehicleControls>().tractionActive);
 		Assert.Contains("label \"Gotcha, slimy!\"", TestGame.Screen());
 		SkidmarkGenerator skids = TestGame.Find<SkidmarkGenerator>();
-		var marks = (SkidmarkGenerator.Skidmark[])typeof(SkidmarkGenerator).GetField("marks", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(skids);
+		var marks = (SkidmarkGenerator.Skidmark[])typeof(SkidmarkGenerator).GetField("marks", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(skids);
 		Assert.Contains(marks, m => m.color == goo.skidColor);
 		TestGame.Run("frames 1100");
 		Assert.Single(Host.Live<Goo>());
