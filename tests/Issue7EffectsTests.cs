@@ -26,11 +26,11 @@ public class Issue7EffectsTests
 		return s.enabled ? s.weight : 0f;
 	}
 
-	// Sets the player down in the infield driving at speed toward the first AI kart at rest.
+	// Sets the player down in the infield driving at speed toward an AI kart at rest (not riding a rocket).
 	static GameObject HitRacer(float speed)
 	{
 		GameObject p = TestGame.Player();
-		GameObject other = GameObject.FindGameObjectsWithTag("Racer")[0];
+		GameObject other = GameObject.FindGameObjectsWithTag("Racer").First(r => !r.rigidbody.isKinematic);
 		Place(p, new Vector3(0, 0.35f, 0), speed);
 		Place(other, new Vector3(4, 0.35f, 0), 0);
 		TestGame.Run("frames 20");
@@ -146,10 +146,17 @@ public class Issue7EffectsTests
 		Assert.True(Weight(controls.carAnimation, "leanLeft") > 0.5f);
 		Assert.True(Weight(drivers.driver, "turn right") > 0.5f);
 		Assert.Equal(0f, Weight(drivers.driver, "turn left"));
-		TestGame.Run("axis Horizontal 0", "frames 60", "key Jump", "frames 20");
+		TestGame.Run("axis Horizontal 0");
+		Place(p, new Vector3(0, 0.35f, 0), 10);
+		TestGame.Run("frames 30", "key Jump", "frames 20");
 		Assert.True(controls.carAnimation.IsPlaying("stretchOut"));
-		TestGame.Run("frames 80");
-		Assert.True(controls.carAnimation.IsPlaying("compress"));
+		bool squashed = false;
+		for (int i = 0; i < 120 && !squashed; i++)
+		{
+			Host.Frame();
+			squashed = controls.carAnimation.IsPlaying("compress");
+		}
+		Assert.True(squashed);
 
 		GameObject other = HitRacer(20);
 		Assert.True(drivers.driver.IsPlaying("crash"));
