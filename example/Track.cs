@@ -289,7 +289,8 @@ public static partial class Scenes
 		Emitter("Confetti", confetti.transform, true).emit = true;
 		screen.confetti = confetti;
 		screen.rankIcons = new TournamentResultScreen.RankNumber[3];
-		// Podium spots above the three steps (the winner's the highest), plain spots on the stage.
+		// Podium spots by rank: above the three steps (the winner's the highest), then on the stage
+		// for the fourth and for the one car that was not in the cup (rank -1).
 		float[] xs = { 0, -4, 4, -8, 8 };
 		for (int i = 0; i < 5; i++)
 		{
@@ -299,8 +300,8 @@ public static partial class Scenes
 			GameObject spot = Make("Podium " + i, "StartLocation");
 			spot.transform.position = new Vector3(xs[i], i < 3 ? 4 : 0.3f, 0);
 			StartPosition sp = spot.AddComponent<StartPosition>();
-			sp.type = i < 3 ? StartPositionType.podium : StartPositionType.normal;
-			sp.rank = i;
+			sp.type = StartPositionType.podium;
+			sp.rank = i < 4 ? i : -1;
 			if (i < 3)
 			{
 				TournamentResultScreen.RankNumber rn = new TournamentResultScreen.RankNumber();

@@ -97,6 +97,7 @@ public class Bullet : ItemController
         instantiated.transform.localRotation = Quaternion.Euler (0, 180, 0);
         
         caller.activated = false;
+        caller.boost = true;
         caller.rigidbody.isKinematic = true;
         BoostPusher bp = caller.gameObject.AddComponent <BoostPusher> ();
         
@@ -138,6 +139,7 @@ public class Bullet : ItemController
         }
         
         caller.activated = true;
+        caller.boost = false;
         caller.rigidbody.isKinematic = false;
         caller.rigidbody.velocity = baseSpeed * fwd.normalized;
         

@@ -98,14 +98,12 @@ public class Issue7EffectsTests
 		Assert.Equal(1f, Camera.main.GetComponent<CameraFollowPlayer>().distanceFactor);
 		Assert.True((Camera.main.transform.position - p.transform.position).magnitude > near * 1.3f);
 
+		// The rocket ride is the boost: the flames burn through it and go out after it.
 		ParticleEmitter flame = p.GetComponentInChildren<BoostFlame>().GetComponentInChildren<ParticleEmitter>();
-		Assert.False(flame.emit);
-		p.GetComponent<Engine>().boost = true;
-		TestGame.Run("frames 30");
 		Assert.True(flame.emit);
 		Assert.Equal(40f, flame.maxEmission, 0.01f);
-		p.GetComponent<Engine>().boost = false;
-		TestGame.Run("frames 30");
+		TestGame.Run("frames 360");
+		Assert.False(p.GetComponent<Engine>().boost);
 		Assert.False(flame.emit);
 	}
 

@@ -16,6 +16,7 @@ namespace UnityEngine
 		internal string name;
 		internal bool done, innerOwned;
 		internal int frame, step;
+		internal long seq; // when it last yielded: coroutines resume in that order
 		internal double until;
 		internal object wait;
 		internal Coroutine inner;

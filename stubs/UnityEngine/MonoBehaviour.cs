@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -14,6 +15,7 @@ namespace UnityEngine
 		static Dictionary<Type, MethodInfo[]> hookCache = new Dictionary<Type, MethodInfo[]>();
 		static Dictionary<string, List<MethodInfo>> methodCache = new Dictionary<string, List<MethodInfo>>();
 		internal static List<Coroutine> routines = new List<Coroutine>();
+		static long yields;
 		static List<Invoker> invokes = new List<Invoker>();
 
 		class Invoker
@@ -303,6 +305,7 @@ namespace UnityEngine
 			c.wait = y;
 			c.frame = Time.frameCount;
 			c.step = Host.steps;
+			c.seq = ++yields;
 			c.innerOwned = false;
 			if (y is WaitForSeconds)
 				c.until = Time.now + ((WaitForSeconds)y).seconds;
@@ -337,9 +340,8 @@ namespace UnityEngine
 		// Update phase (null, numbers, WaitForSeconds, and finished inner coroutines).
 		internal static void RunRoutines(bool fixedStep)
 		{
-			for (int i = 0, n = routines.Count; i < n; i++)
+			foreach (Coroutine c in routines.OrderBy(r => r.seq).ToArray())
 			{
-				Coroutine c = routines[i];
 				if (c.done)
 					continue;
 				if (!c.owner.Alive)
