@@ -195,7 +195,7 @@ public static partial class Scenes
 		table.headerMiddle = Style(16);
 		table.headerRight = Style(16);
 		table.button = Style(16);
-		MakeCamera("HighscoreCamera", null, new Vector3(0, 0, -10), root.transform);
+		MakeCamera("HighscoreCamera", "MainCamera", new Vector3(0, 0, -10), root.transform);
 		GameObject background = Make("Background", null, root.transform);
 		background.AddComponent<MeshRenderer>();
 		table.background = background.transform;
