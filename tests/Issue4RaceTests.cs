@@ -172,6 +172,9 @@ public class Issue4RaceTests
 	public void PauseControlsQuitSoundAndFullscreenIcons()
 	{
 		TestGame.ToRace();
+		// A quick pause and unpause: the HUD fades back in, not out for the rest of the race.
+		string quick = TestGame.Run("frames 60", "key Pause", "frames 10", "key Pause", "frames 150", "screen");
+		Assert.Matches(@"icon Rank \[Textures/ranks\] frame \d alpha 1\.00", quick);
 		TestGame.Run("key Pause", "frames 5");
 		float t = Race().timer.time;
 		string screen = TestGame.Run("frames 20", "screen");
