@@ -123,6 +123,19 @@ public static partial class Scenes
 		}
 		last.next = first;
 
+		// The curve's own points, evenly spaced along the line through the corners: Bullet and the
+		// drivers take equal steps of its parameter as equal distances.
+		Vector3[] even = new Vector3[24];
+		for (int k = 0; k < even.Length; k++)
+			even[k] = curve.Evaluate(curve.Reparameterize((float)k / even.Length, 18));
+		curve.points.Clear();
+		foreach (Vector3 p in even)
+		{
+			Transform point = Make("Course Point").transform;
+			point.position = p;
+			curve.points.Add(point);
+		}
+
 		// The grid: the player's spot and three more behind the start line, facing the course.
 		Quaternion heading = Quaternion.LookRotation(corners[1] - corners[0]);
 		Vector3 back = heading * Vector3.back;

@@ -139,6 +139,25 @@ public class Issue5ItemTests
 		TestGame.Run("frames 60");
 		Assert.Empty(Host.Live<Bullet>());
 		Assert.Empty(Host.Live<RocketAppear>());
+
+		// An AI kart's ride from the east side glides onto the course (no jump in its first frames)
+		// and passes every waypoint on the way: back on the start straight, its next is Waypoint 1.
+		Inventory blueInv = Give(blue, Rocket);
+		RacePosition rp = blue.GetComponent<RacePosition>();
+		Put(blue, 81, 14);
+		blue.transform.rotation = Quaternion.LookRotation(Vector3.forward);
+		rp.previousWaypoint = GameObject.Find("Waypoint 2").GetComponent<Waypoint>();
+		rp.currentWaypoint = rp.previousWaypoint.next;
+		blueInv.Use();
+		for (int i = 0; i < 20; i++)
+		{
+			Vector3 at = blue.transform.position;
+			Host.Frame();
+			Assert.InRange((blue.transform.position - at).magnitude, 0f, 2f);
+		}
+		TestGame.Run("frames 280");
+		Assert.InRange(blue.transform.position.x, 10f, 50f);
+		Assert.Equal("Waypoint 1", rp.currentWaypoint.name);
 	}
 
 	[Fact]

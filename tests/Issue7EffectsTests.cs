@@ -46,6 +46,12 @@ public class Issue7EffectsTests
 		kart.rigidbody.angularVelocity = Vector3.zero;
 	}
 
+	// The player spun out at speed (as a rocket rider's hit does): its wheels slip sideways.
+	static void SpinOut()
+	{
+		TestGame.Player().SendMessage("Slip", 1000f);
+	}
+
 	static void GiveItem(int index)
 	{
 		TestGame.Player().GetComponent<Inventory>().currentItem = TestGame.Find<ItemListing>().items[index];
@@ -57,7 +63,11 @@ public class Issue7EffectsTests
 	{
 		TestGame.ToRace();
 		Assert.Contains("Sounds/engine volume 0.30 pitch 1.00 loop on Kart Red(Clone)", TestGame.Run("sounds"));
-		TestGame.Run("axis Vertical 1", "frames 120", "axis Horizontal 1");
+		TestGame.Run("axis Vertical 1", "frames 120", "key Jump", "axis Horizontal 1");
+		SpinOut();
+		// Each AI kart that overtakes honks (its chance at a honk made certain here).
+		foreach (GameObject racer in GameObject.FindGameObjectsWithTag("Racer"))
+			racer.GetComponent<CarEffects>().chanceAtHonk = 1f;
 		List<string> heard = Sounds(60);
 		Assert.Contains(heard, l => l.StartsWith("Sounds/carskid") && l.EndsWith("Kart Red(Clone)"));
 		Assert.Contains(heard, l => l.StartsWith("Sounds/suspension") && l.EndsWith("Kart Red(Clone)"));
@@ -78,7 +88,9 @@ public class Issue7EffectsTests
 		TestGame.ToRace();
 		GameObject p = TestGame.Player();
 		SkidmarkGenerator skids = TestGame.Find<SkidmarkGenerator>();
-		TestGame.Run("axis Vertical 1", "frames 120", "axis Horizontal 1", "frames 70");
+		TestGame.Run("axis Vertical 1", "frames 120", "axis Horizontal 1");
+		SpinOut();
+		TestGame.Run("frames 70");
 		SkidmarkGenerator.Skidmark[] marks = Field<SkidmarkGenerator.Skidmark[]>(skids, "marks");
 		Assert.True(skids.markCount > 0);
 		Assert.Equal(new Color(0, 0, 0, 0.5f), marks[0].color);
