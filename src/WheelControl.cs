@@ -448,6 +448,9 @@ public class WheelControl : MonoBehaviour, SuspensionData
 				parent.AddForceAtPosition(springForce + springDamp, hit.point);  
 			}
 
+			// Without traction the wheel hands no torque back to the engine, as in the air.
+			_motorFeedback = 0.0f;
+			
 			if (tractionActivated)
 			{
 				//ANGLE SLIPPING

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -96,6 +98,29 @@ public class Issue4RaceTests
 		TestGame.Run("axis Vertical 0", "key Respawn", "frames 60");
 		Assert.Equal(new Vector3(0, 0, -40), Utils.FlattenY(player.transform.position));
 		Assert.Equal(Wp(1), player.GetComponent<RacePosition>().currentWaypoint);
+	}
+
+	[Fact]
+	public void ASlipJustAfterALandingWithTheThrottleHeldDrivesOnAtANormalSpeed()
+	{
+		TestGame.ToRace();
+		GameObject player = TestGame.Player();
+		RacePosition position = player.GetComponent<RacePosition>();
+		// The engine spins the wheels up in the air, so on landing they turn faster than the kart moves.
+		TestGame.Run("axis Vertical 1", "frames 120", "key Jump");
+		for (int i = 0; i < 100 && position.grounded; i++)
+			TestGame.Run("frames 1");
+		for (int i = 0; i < 200 && !position.grounded; i++)
+			TestGame.Run("frames 1");
+		TestGame.Run("frames 1");
+		player.SendMessage("Slip", 1000f);
+		for (int i = 0; i < 200; i++)
+		{
+			string engine = TestGame.Run("frames 1", "sounds").Split('\n').First(l => l.StartsWith("Sounds/engine") && l.EndsWith("Kart Red(Clone)"));
+			Assert.InRange(float.Parse(Regex.Match(engine, "pitch (\\S+)").Groups[1].Value, CultureInfo.InvariantCulture), 1f, 2f);
+			Assert.InRange(player.rigidbody.velocity.magnitude, 0f, 20f);
+		}
+		Assert.True(player.rigidbody.velocity.magnitude > 5);
 	}
 
 	[Fact]
