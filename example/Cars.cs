@@ -96,7 +96,7 @@ public static partial class Scenes
 			for (int i = 0; i < 4; i++)
 			{
 				GameObject wheel = Make("Wheel" + wheelNames[i], null, root.transform);
-				wheel.transform.localPosition = new Vector3(i % 2 == 0 ? -0.6f : 0.6f, 0, i < 2 ? 0.8f : -0.8f);
+				wheel.transform.localPosition = new Vector3(i % 2 == 0 ? -0.6f : 0.6f, 0.15f, i < 2 ? 0.8f : -0.8f);
 				WheelControl wc = wheel.AddComponent<WheelControl>();
 				wc.wheelType = i < 2 ? WheelLocation.front : WheelLocation.rear;
 				Visual("Graphic", wheel.transform, Vector3.zero, new Vector3(0.2f, 0.62f, 0.62f));

@@ -101,6 +101,21 @@ public class Issue4RaceTests
 	}
 
 	[Fact]
+	public void ALandingOnATiltDrivesOn()
+	{
+		TestGame.ToRace();
+		GameObject player = TestGame.Player();
+		TestGame.Run("axis Vertical 1", "frames 100", "key Jump", "frames 15");
+		for (int i = 0; i < 100 && !(player.rigidbody.velocity.y < 0 && player.transform.position.y < 0.6f); i++)
+			TestGame.Run("frames 1");
+		// Just above the road, nose down and leaning, so a corner of the body comes down first.
+		player.transform.rotation *= Quaternion.Euler(30, 0, 30);
+		TestGame.Run("frames 100");
+		Assert.True(player.rigidbody.velocity.magnitude > 5);
+		Assert.True(player.GetComponent<RacePosition>().grounded);
+	}
+
+	[Fact]
 	public void ASlipJustAfterALandingWithTheThrottleHeldDrivesOnAtANormalSpeed()
 	{
 		TestGame.ToRace();

@@ -142,6 +142,8 @@ public class Issue5ItemTests
 
 		// An AI kart's ride from the east side glides onto the course (no jump in its first frames)
 		// and passes every waypoint on the way: back on the start straight, its next is Waypoint 1.
+		// Blue has driven on since its spin and may hold an item picked up on the way.
+		blue.GetComponent<Inventory>().currentItem = null;
 		Inventory blueInv = Give(blue, Rocket);
 		RacePosition rp = blue.GetComponent<RacePosition>();
 		Put(blue, 81, 14);
