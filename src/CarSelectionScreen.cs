@@ -331,9 +331,9 @@ public class CarSelectionScreen : MonoBehaviour
 				for (int i = 0; i < strings.Count; i++)
 				{
 					string s = strings[i];
-					// Joins the missing levels: a comma after the second of three or more, "and"
-					// before the last one.
-					if (i == 1 && i < strings.Count - 1)
+					// Joins the missing levels: a comma before each middle one of three or more,
+					// "and" before the last one.
+					if (i > 0 && i < strings.Count - 1)
 					{
 						selectionName += ",";
 					}

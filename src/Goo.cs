@@ -134,6 +134,7 @@ public class Goo : MonoBehaviour
             yield return null;
         }
         
+        Object.Destroy (projector.material);
         Utils.SafeDestroy(gameObject);
     }
 }

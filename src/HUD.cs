@@ -141,8 +141,9 @@ public class HUD : MonoBehaviour
 		yield return AdditiveSceneLoader.WaitForLoading();
 
 		// The list is rebuilt after the additive scenes load, so icons they add also follow
-		// HUDalpha.
+		// HUDalpha; the AV icons stay out of it again.
 		allIcons = new List<HUDIcon>(GetComponentsInChildren<HUDIcon>());
+		allIcons.RemoveAll(AVIcons.Contains);
 		HUDalpha = _HUDalpha; 
 		enabled = true;
 

@@ -45,7 +45,7 @@ public class HUDGUI : MonoBehaviour {
 				_showWrongWay = value;
 				// Enabled is only recomputed on an actual change, so repeated sets each frame cost
 				// nothing.
-				enabled = value || showResults;
+				enabled = anyShown;
 			}
 		}
 	}
@@ -56,7 +56,7 @@ public class HUDGUI : MonoBehaviour {
 		set { 
 			if(_showPopup != value) {
 				_showPopup = value;
-				enabled = value || showResults;
+				enabled = anyShown;
 			}
 		}
 	}
@@ -107,6 +107,13 @@ public class HUDGUI : MonoBehaviour {
 	public bool _showOverview = false;
 
 	/// <summary>
+	/// True while any overlay, popup or lap popup is up; clearing one keeps the others drawn.
+	/// </summary>
+	bool anyShown {
+		get { return showWrongWay || showPopup || showResults || showTournament || showOverview || popups.Count > 0 || popupAlpha > 0; }
+	}
+
+	/// <summary>
 	/// A coroutine so the car lists are filled only after additively loaded scenes exist; anything
 	/// that reads cars before that sees an empty list.
 	/// </summary>
@@ -151,8 +158,8 @@ public class HUDGUI : MonoBehaviour {
 	}
 	public void RemovePopup(Popup popup) {
 		popups.Remove(popup);
-		// The overlay stays enabled after the last popup leaves if results are still shown.
-		if(popups.Count == 0 && !showResults) {
+		// The overlay stays enabled after the last popup leaves if anything else is still shown.
+		if(!anyShown) {
 			enabled = false;
 		}
 	}
@@ -160,9 +167,9 @@ public class HUDGUI : MonoBehaviour {
 	
 	void ShowResults() {
 		if(!internalHidden) {
-			Rect rect = Master2D.Rectangle(normalArtE2D);
-			string header = normalHeaderE2D;
-			string table = normalTableE2D;
+			Rect rect = Master2D.Rectangle(showTournament ? tournamentArtE2D : normalArtE2D);
+			string header = showTournament ? tournamentHeaderE2D : normalHeaderE2D;
+			string table = showTournament ? tournamentTableE2D : normalTableE2D;
 			List<RaceData> results = race.results;
 			
 			GUI.DrawTexture(rect, showTournament ? tournamentResult : raceResult);
@@ -229,7 +236,7 @@ public class HUDGUI : MonoBehaviour {
 		if(submitted) return;
 		
 		var hs = gameObject.AddComponent<Highscores>();
-		hs.SubmitScore(CalculateScore(), Application.loadedLevel);
+		hs.SubmitScore((int)LevelLoadingScreen.score, Application.loadedLevel);
 		
 		submitted = true;
 	}
@@ -267,9 +274,8 @@ public class HUDGUI : MonoBehaviour {
 		yield return new WaitForSeconds(popupTime);
 		yield return BounceOut();
 		popupAlpha = 0f;
-		// Disables the overlay unless results are up, which also hides other flags' content until
-		// they are set again.
-		enabled = showResults;
+		// Disables the overlay unless anything else is still shown.
+		enabled = anyShown;
 		popupRunning = false;
 	}
 	

@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Scrollable highscore table loaded additively; Back either loads loadBack or destroys its own
-/// root and lets WaitForComplete end.
+/// Scrollable highscore table loaded additively; Back either loads loadBack or lets WaitForComplete
+/// end, which then destroys its own root.
 /// </summary>
 public class HighscoreInterface : MonoBehaviour {
 	public Highscores highscores;
@@ -138,7 +138,6 @@ public class HighscoreInterface : MonoBehaviour {
 				Utils.LoadScene(loadBack);
 			} else {
 				completed = true;
-				Destroy(transform.root.gameObject);
 			}
 		}
 	}
@@ -153,5 +152,8 @@ public class HighscoreInterface : MonoBehaviour {
 		while(!completed) {
 			yield return null;
 		}
+		// The root goes only after the wait has seen completed: the wait runs on this object, and
+		// its caller would never resume if it were stopped first.
+		Destroy(transform.root.gameObject);
 	}
 }

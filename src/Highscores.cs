@@ -75,16 +75,16 @@ public class Highscores : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Parses "key=value" pairs joined by '&amp;'. A pair without '=' throws and a repeated key
-	/// throws on Add; both are caught by the caller.
+	/// Parses "key=value" pairs joined by '&amp;', each key and value unescaped after the split. A
+	/// pair without '=' throws and a repeated key throws on Add; both are caught by the caller.
 	/// </summary>
 	Dictionary<string, string> CreateDictionary(string s) {
 		Dictionary<string, string> r = new Dictionary<string, string>();
 		string[] topLevelSplit = s.Split('&');
 		foreach(string pair in topLevelSplit) { 
 			string[] kv = pair.Split('=');
-			string key = kv[0].Trim();
-			string val = kv[1].Trim();
+			string key = WWW.UnEscapeURL(kv[0]).Trim();
+			string val = WWW.UnEscapeURL(kv[1]).Trim();
 			r.Add(key, val);
 		}
 		return r;
@@ -95,7 +95,7 @@ public class Highscores : MonoBehaviour {
 		// error.
 		results = new List<Result>(100);
 		try { 
-			Dictionary<string, string> d = CreateDictionary(WWW.UnEscapeURL(xml));
+			Dictionary<string, string> d = CreateDictionary(xml);
 			int count = int.Parse(d["count"]);
 			for(int i=0;i<count;i++) {
 				results.Add(new Result(d, i));

@@ -16,6 +16,7 @@ public class Missile : ItemController
     private float step;
 
     private bool homing = false;
+    private bool exploded = false;
     private Vector3 homingDir;
 
     public float force = 100.0f;
@@ -41,8 +42,8 @@ public class Missile : ItemController
     {
         ManagedAudio.GetClip(ejectSoundID).PlayOnce(transform.position);
 
-        // The timeout detonates the missile even if nothing was hit. Explode may then run a second
-        // time on a missile that has already exploded, since nothing guards against it.
+        // The timeout detonates the missile even if nothing was hit; Explode does nothing on a
+        // missile that has already exploded.
         yield return new WaitForSeconds(timeout);
 
         Explode();
@@ -208,6 +209,12 @@ public class Missile : ItemController
 
     private void Explode()
     {
+        // Destroy waits for the end of the frame, so a hit, the proximity check and the timeout may
+        // all ask again before then.
+        if (exploded)
+            return;
+        exploded = true;
+
         GameObject poof = (GameObject)Instantiate(poofPrefab, rigidbody.position, Quaternion.identity);
         ManagedAudio.GetClip(explodeSoundID).PlayOnce(poof);
 

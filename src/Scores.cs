@@ -22,7 +22,8 @@ public class Scores : MonoBehaviour
 			EncryptedPrefs.Set(levelTag + lvl, "f");
 			// The unlock fires only when both of these named levels are finished, and only on the
 			// finish that completes the pair.
-			if(EncryptedPrefs.Get("_lf_BikiniBottom", "u") == "f"
+			if((lvl == "BikiniBottom" || lvl == "Central Park Zoo")
+				&& EncryptedPrefs.Get("_lf_BikiniBottom", "u") == "f"
 				&& EncryptedPrefs.Get("_lf_Central Park Zoo", "u") == "f")
 			{
 				InformUnlock(lvl);

@@ -23,7 +23,15 @@ public class VehicleControls : MonoBehaviour
 	CarEffects carEffects;
 	public float slipDuration = 2.0f;
 	
-	SteeringSettings steeringSettings;
+	// Read live: VehicleSetup picks currentSettings in its Update, after this Start, and again
+	// whenever the control type changes.
+	SteeringSettings steeringSettings
+	{
+		get
+		{
+			return vehicleSetup.currentSettings.steeringSettings;
+		}
+	}
 	Timer airborneTimer;
 
 	public string landSoundID;
@@ -215,8 +223,6 @@ public class VehicleControls : MonoBehaviour
 		carEffects = GetComponent<CarEffects>();
 		position = GetComponent<RacePosition>();
 		
-		steeringSettings = vehicleSetup.currentSettings.steeringSettings;
-		
 		bodyGraphicPosition = bodyGraphic.transform.localPosition;
 				
 		if (ManagedAudio.HasClip(jumpSoundID))
@@ -252,10 +258,11 @@ public class VehicleControls : MonoBehaviour
 		
 			if (!position.mostlyGrounded)
 			{
-				if (prevGrounded)
+				if (prevGrounded || airborneTimer == null)
 				{
-					// The timer restarts on the first frame off the ground, so the fall pose
-					// begins only after 0.1 s airborne and small bumps do not trigger it.
+					// The timer restarts on the first frame off the ground (or the first frame at
+					// all), so the fall pose begins only after 0.1 s airborne and small bumps do not
+					// trigger it.
 					airborneTimer = new Timer(0.1f);
 				}
 
@@ -424,6 +431,8 @@ public class VehicleControls : MonoBehaviour
 			return;
 		}
 		
+		// A jump still easing the body back after its landing gives way to the new one.
+		StopCoroutine("JumpImpl");
 		StartCoroutine("JumpImpl");
 	}
 	
@@ -449,7 +458,7 @@ public class VehicleControls : MonoBehaviour
 			jumpSound.PlayOnce(gameObject); 
 		}
 		
-		targetPos = bodyGraphicPosition - bodyGraphic.transform.localPosition * jumpSag * 0.5f;
+		targetPos = bodyGraphicPosition - bodyGraphic.transform.up * jumpSag * 0.5f;
 		
 		//Traction and suspension go off so we don't fall back
 		tractionActive = false;

@@ -69,9 +69,6 @@ public class WheelSettings
 	//how smoothly the used friction follows its target value
 	public float frictionSmoothing = 1.0f;
 	
-	/// <summary>
-	/// Not copied by the copy constructor, so copies fall back to true.
-	/// </summary>
 	public bool lockDifferential = true;
 	
 	//locks the graphics in place
@@ -116,6 +113,7 @@ public class WheelSettings
 		frictionSmoothing = ws.frictionSmoothing;
 		
 		//other
+		lockDifferential = ws.lockDifferential;
 		lockGraphics = ws.lockGraphics;
 		invertGraphicRotation = ws.invertGraphicRotation;
 	}

@@ -194,9 +194,11 @@ public class Issue6ResultsTests
 		// The player lets go after the finish and reads the results.
 		TestGame.Player().GetComponent<VehicleSetup>().controlType = CarControlType.Player;
 		Run("frames 200");
-		uint mine = Score(TestGame.Find<RacePhase>().results.First(r => r.vehicle.tag == "Player"));
-		// Other players' scores on the page, a good and many poor ones.
-		Application.ExternalCall("Unity3dProxy.doSubmitHighScore", "null", 2000, "Ann");
+		// The cup's total, shown beside the button, is what goes to the page.
+		uint mine = LevelLoadingScreen.score;
+		Assert.True(mine > Score(TestGame.Find<RacePhase>().results.First(r => r.vehicle.tag == "Player")));
+		// Other players' scores on the page, a good one under a name with & and =, and many poor ones.
+		Application.ExternalCall("Unity3dProxy.doSubmitHighScore", "null", 2000, "Ann & Bo=1");
 		for (int i = 0; i < 11; i++)
 			Application.ExternalCall("Unity3dProxy.doSubmitHighScore", "null", 10 + i, "Bob" + i);
 		Run("click SCORE_BUTTON", "frames 5");
@@ -205,7 +207,7 @@ public class Issue6ResultsTests
 		Assert.DoesNotContain("button \"Submit score\"", results);
 
 		Run("click HIGHSCORES_BUTTON", "frames 10");
-		Assert.Contains("|Rank|Name|Score|1|Ann|2000|2|null|" + mine + "|3|Bob10|20|", Labels());
+		Assert.Contains("|Rank|Name|Score|1|Ann & Bo=1|2000|2|null|" + mine + "|3|Bob10|20|", Labels());
 		Assert.DoesNotContain("|Bob0|", Labels());
 
 		float top = ThumbY();
@@ -215,16 +217,17 @@ public class Issue6ResultsTests
 		Run("click SCROLLBAR");
 		Assert.True(ThumbY() > down);
 		Assert.Contains("|13|Bob0|10|", Labels());
-		Assert.DoesNotContain("|Ann|", Labels());
+		Assert.DoesNotContain("|Ann & Bo=1|", Labels());
 		float dragged = ThumbY();
 		Run("click UP_BUTTON");
 		Assert.True(ThumbY() < dragged);
 
 		Run("click BACK_BTN", "frames 10");
 		Assert.Empty(GameObject.FindGameObjectsWithTag("Highscores"));
+		// Back hands the screen and the cameras back to the race.
 		Assert.Contains("label \"Score submitted!\"", TestGame.Screen());
-		// Back's frame has no main camera, and the first commit's CarEffects.DoSpeedEffect logs its NullReferenceException then.
-		Assert.DoesNotContain(Host.log, l => l.StartsWith("Error") && !l.Contains("CarEffects.DoSpeedEffect"));
+		Assert.NotNull(Camera.main);
+		NoErrors();
 	}
 
 	[Fact]

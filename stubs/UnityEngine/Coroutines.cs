@@ -14,7 +14,7 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal IEnumerator body;
 		internal string name;
-		internal bool done, innerOwned;
+		internal bool done, stopped, innerOwned; // stopped: who waits on it never resumes (as Unity)
 		internal int frame, step;
 		internal long seq; // when it last yielded: coroutines resume in that order
 		internal double until;

@@ -331,7 +331,7 @@ namespace UnityEngine
 
 		static void Stop(Coroutine c)
 		{
-			c.done = true;
+			c.done = c.stopped = true;
 			if (c.innerOwned && c.inner != null)
 				Stop(c.inner);
 		}
@@ -353,7 +353,7 @@ namespace UnityEngine
 				if (fixedStep)
 					ready = c.wait is WaitForFixedUpdate && c.step < Host.steps;
 				else if (c.inner != null)
-					ready = c.inner.done && c.frame < Time.frameCount;
+					ready = c.inner.done && !c.inner.stopped && c.frame < Time.frameCount;
 				else if (c.wait is WaitForFixedUpdate)
 					ready = false;
 				else if (c.wait is WaitForSeconds)
@@ -378,7 +378,7 @@ namespace UnityEngine
 		{
 			foreach (Coroutine c in routines)
 				if ((object)c.owner == this)
-					c.done = true;
+					c.done = c.stopped = true;
 		}
 
 		public void Invoke(string methodName, float time)

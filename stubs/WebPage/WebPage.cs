@@ -35,15 +35,15 @@ public static class WebPage
 		}
 	}
 
-	// The kept scores, best first, in the key=value&... form the game parses; it opens with a status
-	// pair, as Unity3dProxy puts "Retrieved: " in front of the first key.
+	// The kept scores, best first, in the key=value&... form the game parses, each name escaped; it
+	// opens with a status pair, as Unity3dProxy puts "Retrieved: " in front of the first key.
 	static string Table()
 	{
 		List<Entry> best = scores.OrderByDescending(e => e.score).ToList();
 		string s = "status=ok&count=" + best.Count;
 		for (int i = 0; i < best.Count; i++)
-			s += "&pn" + i + "=" + best[i].name + "&ps" + i + "=" + best[i].score;
-		return Uri.EscapeDataString(s);
+			s += "&pn" + i + "=" + Uri.EscapeDataString(best[i].name) + "&ps" + i + "=" + best[i].score;
+		return s;
 	}
 
 	// The page answers later, through the player's SendMessage to the object named Unity3dProxy.
