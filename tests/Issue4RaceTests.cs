@@ -98,6 +98,11 @@ public class Issue4RaceTests
 		TestGame.Run("axis Vertical 0", "key Respawn", "frames 60");
 		Assert.Equal(new Vector3(0, 0, -40), Utils.FlattenY(player.transform.position));
 		Assert.Equal(Wp(1), player.GetComponent<RacePosition>().currentWaypoint);
+
+		// The kart's own steering tuning is the one used: a snappy damp follows the axis at once.
+		player.GetComponent<VehicleSetup>().playerSettings.steeringSettings.steeringDamp = 50f;
+		TestGame.Run("axis Horizontal 1", "frames 1");
+		Assert.True(player.GetComponent<VehicleControls>().steeringInput > 0.9f);
 	}
 
 	[Fact]
@@ -163,6 +168,11 @@ public class Issue4RaceTests
 		string screen = TestGame.Run("frames 200", "screen");
 		Assert.Contains("[Textures/wrong_way]", screen);
 		Assert.Contains("[Textures/press_r]", screen);
+		// A popup shown while the notice goes, once driven the right way, stays up.
+		HUD.LapPopup("Lap ", 12f);
+		screen = TestGame.Run("axis Vertical 1", "frames 150", "screen");
+		Assert.DoesNotContain("wrong_way", screen);
+		Assert.Contains("label \"Lap 00:12.0\"", screen);
 		TestGame.Run("axis Vertical 0", "key Respawn", "frames 100");
 
 		player.GetComponent<VehicleSetup>().controlType = CarControlType.AI;
@@ -220,6 +230,8 @@ public class Issue4RaceTests
 		string screen = TestGame.Run("frames 20", "screen");
 		Assert.True(Pause.paused);
 		Assert.Equal(t, Race().timer.time);
+		// The sound and fullscreen icons stay while the HUD fades out.
+		Assert.Contains("icon Sound [Textures/sound_all] frame 0 alpha 1.00", screen);
 		Assert.Contains("button \"Back to the race\"", screen);
 		TestGame.Run("click BACK_TO_GAME", "frames 5");
 		Assert.False(Pause.paused);

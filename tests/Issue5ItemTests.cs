@@ -175,8 +175,12 @@ public class Issue5ItemTests
 		player.transform.rotation = Quaternion.LookRotation(Vector3.left);
 		TestGame.Run("frames 1");
 		Assert.Equal(0f, TestGame.Find<HUD>().warningIndicator.alpha);
+		// Frames of several physics steps each: the missile is near its target in more than one.
+		Time.fixedDeltaTime = 0.005f;
 		Assert.True(Until(() => Spinning(blue), 100) >= 0);
+		Time.fixedDeltaTime = 0.02f;
 		Assert.Empty(Host.Live<Missile>());
+		Assert.Single(Host.Live<ParticleEmitter>(), e => e.name == "Explosion(Clone)");
 		Assert.Contains(blue.GetComponentInChildren<ToastEffect>().emitters, e => e.emit);
 		TestGame.Run("frames 20");
 		Assert.Contains("Sounds/rocketexplode", TestGame.Run("sounds"));

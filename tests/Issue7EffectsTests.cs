@@ -101,6 +101,8 @@ public class Issue7EffectsTests
 		Assert.Equal(Color.green, marks[skids.markCount - 1].color);
 
 		CarEffects effects = p.GetComponent<CarEffects>();
+		p.SendMessage("OnGameStart");
+		Assert.DoesNotContain(Host.log, l => l.StartsWith("Error"));
 		float near = (Camera.main.transform.position - p.transform.position).magnitude;
 		Assert.False(effects.speedEmitter.emit);
 		GiveItem(0);

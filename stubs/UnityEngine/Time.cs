@@ -27,6 +27,7 @@ namespace UnityEngine
 			now = real = 0;
 			delta = 0.02f;
 			timeScale = 1f;
+			fixedDeltaTime = 0.02f;
 			frameCount = 0;
 		}
 	}
