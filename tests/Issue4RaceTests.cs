@@ -168,9 +168,11 @@ public class Issue4RaceTests
 		string screen = TestGame.Run("frames 200", "screen");
 		Assert.Contains("[Textures/wrong_way]", screen);
 		Assert.Contains("[Textures/press_r]", screen);
-		// A popup shown while the notice goes, once driven the right way, stays up.
+		// Popups come and go over the notice, and neither takes the other down.
+		player.SendMessage("Smirk");
+		Assert.Contains("[Textures/wrong_way]", TestGame.Run("frames 125", "screen"));
 		HUD.LapPopup("Lap ", 12f);
-		screen = TestGame.Run("axis Vertical 1", "frames 150", "screen");
+		screen = TestGame.Run("axis Vertical 1", "frames 200", "screen");
 		Assert.DoesNotContain("wrong_way", screen);
 		Assert.Contains("label \"Lap 00:12.0\"", screen);
 		TestGame.Run("axis Vertical 0", "key Respawn", "frames 100");
