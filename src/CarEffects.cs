@@ -128,7 +128,7 @@ public class CarEffects : MonoBehaviour
 			&& collision.collider.gameObject.layer != LayerMask.NameToLayer("Offroad") 
 			&& collision.collider.gameObject.layer != LayerMask.NameToLayer("Road"))
 		{
-			ManagedClip clip = ManagedAudio.GetClip((string)Utils.PickRandom(crashSounds));
+			ManagedClip clip = ManagedAudio.GetClip(Utils.PickRandom(crashSounds));
 			Vector3 pos = collision.contacts[0].point;
 			clip.PlayOnce(pos);
 		}
@@ -136,7 +136,7 @@ public class CarEffects : MonoBehaviour
 	
 	public void PlayCrashSound()
 	{
-		ManagedAudio.GetClip((string)Utils.PickRandom(crashSounds)).PlayOnce(gameObject);
+		ManagedAudio.GetClip(Utils.PickRandom(crashSounds)).PlayOnce(gameObject);
 	}
 	
 	void Start () 
@@ -197,8 +197,8 @@ public class CarEffects : MonoBehaviour
 		engineSoundSource = engineSound.PlayLooping(gameObject);
 		// The first fade drops the new source to silent at once, and the second fades it up to
 		// full volume over 0.5 seconds.
-		engineSound.channel.FadeSingleSource((ManagedAudioSet)engineSound, engineSoundSource, 0f, 0f);
-		engineSound.channel.FadeSingleSource((ManagedAudioSet)engineSound, engineSoundSource, 0.5f, 1f);		
+		engineSound.channel.FadeSingleSource(engineSound, engineSoundSource, 0f, 0f);
+		engineSound.channel.FadeSingleSource(engineSound, engineSoundSource, 0.5f, 1f);		
 	}
 	
 	IEnumerator Roar()
@@ -374,7 +374,7 @@ public class CarEffects : MonoBehaviour
 	{
 		raceStarted = true;
 
-		engineSound.channel.FadeSingleSource((ManagedAudioSet)engineSound, engineSoundSource, 1f, 0.5f);
+		engineSound.channel.FadeSingleSource(engineSound, engineSoundSource, 1f, 0.5f);
 	
 		// Starting the cooldown at race start stops karts from honking straight away.
 		StartCoroutine("HonkCooldown");

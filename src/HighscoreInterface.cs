@@ -71,7 +71,7 @@ public class HighscoreInterface : MonoBehaviour {
 		
 		// With no results yet the table is sized and filled for 100 placeholder rows. Example: 100
 		// rows over a 10-row table makes the content 10 times the view height.
-		float scrollfrac = (float) (results.Count==0?100:results.Count)/((float)rows);
+		float scrollfrac = (float) (results.Count==0?100:results.Count)/rows;
 		float scrollBarDiv = (Master2D.Rectangle("SCROLLBAR").height - scrollPosition.height);		
 		scrollView.height *= scrollfrac;		
 		GUI.BeginScrollView(mainRect, scrollPos, scrollView, GUIStyle.none, GUIStyle.none);

@@ -49,6 +49,6 @@ public class ItemListing : MonoBehaviour
             distribution [i] /= total;
         }
         
-        return (Item)Utils.PickRandom (pool, distribution);
+        return Utils.PickRandom (pool, distribution);
     }
 }

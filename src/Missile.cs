@@ -192,7 +192,7 @@ public class Missile : ItemController
 
             // Raycast from 2 units above the curve point in case it is below the ground
             RaycastHit hit;
-            int mask = (int)(Utils.GetLayer("Surface") | Utils.GetLayer("Road") | Utils.GetLayer("Offroad"));
+            int mask = Utils.GetLayer("Surface") | Utils.GetLayer("Road") | Utils.GetLayer("Offroad");
             if(Physics.Raycast(pos + Vector3.up*2f, -Vector3.up, out hit, float.PositiveInfinity, mask))
                 displacement = hit.point + Vector3.up * height - trans.position;
         }

@@ -36,7 +36,7 @@ public class Popup : MonoBehaviour
 		ManagedAudio.GetClip("popup").PlayOnce();
 	}
 
-	System.Collections.IEnumerator DoPopupImpl() {
+	IEnumerator DoPopupImpl() {
 		BounceIn();
 		alpha = 1;
 		yield return new WaitForSeconds(2);
