@@ -44,8 +44,8 @@ public class Bullet : ItemController
         Curve curve = rp.activeCurve;
         float time = curve.Reparameterize (rp.curveTime, 18);
         // Speeds are divided by curve length to get curve parameter per second.
-        float spd = speed / curve.length;
-        float bse = baseSpeed / curve.length;
+        float curveSpeed = speed / curve.length;
+        float curveBaseSpeed = baseSpeed / curve.length;
         // Faces the direction 15 units ahead, which smooths turns.
         float lookAhead = 15.0f / curve.length;
         offset = caller.transform.position - curve.Evaluate(time);
@@ -53,17 +53,17 @@ public class Bullet : ItemController
         Timer t = new Timer(duration);
         while (t) {
             yield return null;
-            float rspd = spd;
+            float rampedSpeed = curveSpeed;
 
             if (t.time < 1.0f) {
-                rspd = Mathf.Lerp (bse, spd, t.time);
+                rampedSpeed = Mathf.Lerp (curveBaseSpeed, curveSpeed, t.time);
             }
 
             if (t.remaining < 1.0f) {
-                rspd = Mathf.Lerp (bse, spd, t.remaining);
+                rampedSpeed = Mathf.Lerp (curveBaseSpeed, curveSpeed, t.remaining);
             }
             
-            time = (time + rspd * Time.deltaTime) % 1.0f;
+            time = (time + rampedSpeed * Time.deltaTime) % 1.0f;
             float d = curve.Reparameterize (time, 18);
             pos = curve.Evaluate(d) + Vector3.up;
             fwd = curve.Derivative(d + lookAhead);

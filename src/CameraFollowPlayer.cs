@@ -15,7 +15,7 @@ public class CameraFollowPlayer : TargetedCameraScript
 	public float distanceFactor = 0.0f;
 	
 	CameraControl control;
-	Vector3 back;
+	Vector3 heading;
 	bool snap = true;
 	
 	void Awake()
@@ -42,11 +42,11 @@ public class CameraFollowPlayer : TargetedCameraScript
 			target = player.transform;
 		}
 		
-		Vector3 wantedBack = Utils.FlattenY(target.forward).normalized;
-		back = snap ? wantedBack : Vector3.Slerp(back, wantedBack, Time.deltaTime * turnDamping);
+		Vector3 wantedHeading = Utils.FlattenY(target.forward).normalized;
+		heading = snap ? wantedHeading : Vector3.Slerp(heading, wantedHeading, Time.deltaTime * turnDamping);
 		snap = false;
 		
-		Vector3 position = target.position - back * distance * (1.0f + distanceFactor * 0.5f) + Vector3.up * height;
+		Vector3 position = target.position - heading * distance * (1.0f + distanceFactor * 0.5f) + Vector3.up * height;
 		Vector3 look = target.position + Vector3.up * lookHeight;
 		control.Place(position, Quaternion.LookRotation(look - position));
 	}

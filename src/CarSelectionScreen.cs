@@ -312,39 +312,39 @@ public class CarSelectionScreen : MonoBehaviour
 			Utils.MirrorTransform(new Plane(plane.up, plane.position), cars[selection].transform, reflections[selection].transform);
 						
 			
-			CarInterface o = cars[selection].GetComponent<CarInterface>();
-			if (Scores.AreLevelsFinished(o.levelsFinishedToUnlock))
+			CarInterface car = cars[selection].GetComponent<CarInterface>();
+			if (Scores.AreLevelsFinished(car.levelsFinishedToUnlock))
 			{
-				selectionName = o.screenName + "\n" + o.vehicleScreenName;
+				selectionName = car.screenName + "\n" + car.vehicleScreenName;
 			}
 			else
 			{
-				List<string> strings = new List<string>(2);
-				foreach (string level in o.levelsFinishedToUnlock)
+				List<string> unfinished = new List<string>(2);
+				foreach (string level in car.levelsFinishedToUnlock)
 				{
 					if (!Scores.IsLevelFinished(level))
 					{
-						strings.Add(translator.Translate(level));
+						unfinished.Add(translator.Translate(level));
 					}					
 				}
 				selectionName = translator.Translate("FinishFirstIn");
-				for (int i = 0; i < strings.Count; i++)
+				for (int i = 0; i < unfinished.Count; i++)
 				{
-					string s = strings[i];
+					string s = unfinished[i];
 					// Joins the missing levels: a comma before each middle one of three or more,
 					// "and" before the last one.
-					if (i > 0 && i < strings.Count - 1)
+					if (i > 0 && i < unfinished.Count - 1)
 					{
 						selectionName += ",";
 					}
-					else if (i > 0 && i == strings.Count - 1)
+					else if (i > 0 && i == unfinished.Count - 1)
 					{
 						selectionName += "and";
 					}
 					
 					selectionName += " " + s + "\n";					
 				}				
-				selectionName += " " + translator.Translate("ToUnlock") + " " + o.vehicleScreenName + "!";
+				selectionName += " " + translator.Translate("ToUnlock") + " " + car.vehicleScreenName + "!";
 			}
         }
 		

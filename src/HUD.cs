@@ -236,8 +236,8 @@ public class HUD : MonoBehaviour
 		// written into two icons shows 25.
 		for(int i = 0; i < location.Length; i++)
 		{
-			int num = location.Length - 1 - i;
-			location[num].SetFrame(GetDigit(number, i));
+			int index = location.Length - 1 - i;
+			location[index].SetFrame(GetDigit(number, i));
 		}
 	}
 
@@ -410,14 +410,14 @@ public class HUD : MonoBehaviour
 
 	IEnumerator GlowItem()
 	{
-		Renderer rennie = itemIcon.renderer;
+		Renderer iconRenderer = itemIcon.renderer;
 
 		// The glow material is pushed over the icon's own material and popped once both 0.2 s
 		// phases have finished.
-		Material mattie = Utils.PushMaterial(rennie, glowMaterial);
-		Texture tessie = rennie.sharedMaterial.mainTexture;
+		Material glow = Utils.PushMaterial(iconRenderer, glowMaterial);
+		Texture texture = iconRenderer.sharedMaterial.mainTexture;
 
-		mattie.mainTexture = tessie;
+		glow.mainTexture = texture;
 		itemIcon.UpdatePosition();
 
 		Timer timer = new Timer(0.2f);
@@ -430,7 +430,7 @@ public class HUD : MonoBehaviour
 		{
 			myCol = Color.Lerp(source, dest, timer.progress);
 			itemIcon.scale = Mathf.Lerp(1f, scaleUp, timer.progress);
-			Utils.SetColor(mattie, myCol);
+			Utils.SetColor(glow, myCol);
 			yield return null;
 		}
 
@@ -439,11 +439,11 @@ public class HUD : MonoBehaviour
 		{
 			myCol = Color.Lerp(dest, source, timer.progress);
 			itemIcon.scale = Mathf.Lerp(scaleUp, 1f, timer.progress);
-			Utils.SetColor(mattie, myCol);
+			Utils.SetColor(glow, myCol);
 			yield return null;
 		}
 
-		Utils.PopMaterial(rennie);
+		Utils.PopMaterial(iconRenderer);
 	}
 	void CheckForMissiles()
 	{
@@ -529,16 +529,16 @@ public class HUD : MonoBehaviour
 
 	void CheckWrongWay()
 	{
-		Vector3 rq = position.roadDirection;
-		Vector3 pq = position.rigidbody.velocity;
-		if (!Utils.ApproximatelyEqual(pq, Vector3.zero))
+		Vector3 road = position.roadDirection;
+		Vector3 heading = position.rigidbody.velocity;
+		if (!Utils.ApproximatelyEqual(heading, Vector3.zero))
 		{
-			pq = pq.normalized;
+			heading = heading.normalized;
 		}
 
 		// Zero velocity is left unnormalized and gives a dot product of 0, so a stopped kart never
 		// counts as wrong-way.
-		bool drivingTheWrongWay = Vector3.Dot(pq, rq) < -0.1f;
+		bool drivingTheWrongWay = Vector3.Dot(heading, road) < -0.1f;
 		if (invertWrongwayDetection) drivingTheWrongWay = !drivingTheWrongWay;
 		// The notice appears only when two checks in a row, wrongWayTime apart, both detect
 		// wrong-way driving.
@@ -546,11 +546,11 @@ public class HUD : MonoBehaviour
 		wrongWay = drivingTheWrongWay;
 	}
 
-	IEnumerator SetPosition(int num)
+	IEnumerator SetPosition(int rank)
 	{
 		setting = true;
 		yield return new WaitForSeconds(0.2f);
-		if (position.currentRank == num)
+		if (position.currentRank == rank)
 		{
 			ranking.SetFrame(position.currentRank - 1);
 			curPos = position.currentRank;

@@ -213,15 +213,15 @@ public class HUDGUI : MonoBehaviour {
 	/// </summary>
 	int CalculateScore() {
 		List<RaceData> results = race.results;
-		var pt = -1f;
+		var playerTime = -1f;
 		foreach(RaceData rd in results) {
 			if(rd.vehicle.tag == "Player") {
-				pt = rd.lastPass;
+				playerTime = rd.lastPass;
 			}
 		}
-		if(pt > 0) {
+		if(playerTime > 0) {
 			// Per level score calculated in this way
-			float r = 1f - Mathf.Clamp01(pt / LevelInformation.maxTime);
+			float r = 1f - Mathf.Clamp01(playerTime / LevelInformation.maxTime);
 			return Mathf.RoundToInt(Mathf.Lerp(0f, LevelInformation.maxScore, r));
 		}
 		

@@ -67,12 +67,12 @@ public class HighscoreInterface : MonoBehaviour {
 		
 		Rect scrollView = mainRect;
 		
-		Rect scrollPosition = Master2D.Rectangle("SCROLLTHUMB");
+		Rect thumb = Master2D.Rectangle("SCROLLTHUMB");
 		
 		// With no results yet the table is sized and filled for 100 placeholder rows. Example: 100
 		// rows over a 10-row table makes the content 10 times the view height.
 		float scrollfrac = (float) (results.Count==0?100:results.Count)/rows;
-		float scrollBarDiv = (Master2D.Rectangle("SCROLLBAR").height - scrollPosition.height);		
+		float scrollBarDiv = (Master2D.Rectangle("SCROLLBAR").height - thumb.height);		
 		scrollView.height *= scrollfrac;		
 		GUI.BeginScrollView(mainRect, scrollPos, scrollView, GUIStyle.none, GUIStyle.none);
 		Rect r1 = Master2D.Rectangle("TABLE", 0, 0);
@@ -112,7 +112,7 @@ public class HighscoreInterface : MonoBehaviour {
 			if(dragging) { 
 				// Maps the pointer to a content offset with the thumb's centre under the pointer;
 				// scrollBarDiv is the track length the thumb can travel.
-				scrollPos.y = ((Event.current.mousePosition.y - Master2D.Rectangle("SCROLLBAR").y - scrollPosition.height * 0.5f) / scrollBarDiv) * scrollView.height;
+				scrollPos.y = ((Event.current.mousePosition.y - Master2D.Rectangle("SCROLLBAR").y - thumb.height * 0.5f) / scrollBarDiv) * scrollView.height;
 			}
 		}
 		
@@ -121,11 +121,11 @@ public class HighscoreInterface : MonoBehaviour {
 		}
 		
 		// The thumb is placed by the same ratio in reverse, so dragging and drawing agree.
-		scrollPosition.y += scrollBarDiv * (scrollPos.y / scrollView.height);
-		if(scrollPosition.Contains(Event.current.mousePosition)) {
-			GUIUtility.ScaleAroundPivot(new Vector2(1.2f, 1.2f), scrollPosition.Center());
+		thumb.y += scrollBarDiv * (scrollPos.y / scrollView.height);
+		if(thumb.Contains(Event.current.mousePosition)) {
+			GUIUtility.ScaleAroundPivot(new Vector2(1.2f, 1.2f), thumb.Center());
 		}
-		GUI.DrawTexture(scrollPosition, Master2D.Content("SCROLLTHUMB").image);
+		GUI.DrawTexture(thumb, Master2D.Content("SCROLLTHUMB").image);
 		// Undoes the hover scaling so later drawing is unaffected.
 		GUI.matrix = Matrix4x4.identity;
 		

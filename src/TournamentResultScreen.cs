@@ -41,8 +41,8 @@ public class TournamentResultScreen : MonoBehaviour
 
 	bool HasClip (Animation a, string name)
 	{
-		foreach (AnimationState i in a) {
-			if (i.name == name) {
+		foreach (AnimationState state in a) {
+			if (state.name == name) {
 				return true;
 			}
 		}
@@ -131,14 +131,14 @@ public class TournamentResultScreen : MonoBehaviour
 
 			int rank = Levels.standings.GetRank (v.vehicleID);
 			
-			foreach (Animation i in v.GetComponentsInChildren<Animation>()) {
+			foreach (Animation anim in v.GetComponentsInChildren<Animation>()) {
 				if (rank == 0) {
-					if (HasClip (i, "win")) {
-						i.CrossFade ("win", 0.1f);
+					if (HasClip (anim, "win")) {
+						anim.CrossFade ("win", 0.1f);
 					}
 				} else {
-					if (HasClip (i, "lose")) {
-						i.CrossFade ("lose", 0.1f);
+					if (HasClip (anim, "lose")) {
+						anim.CrossFade ("lose", 0.1f);
 					}
 				}
 			}

@@ -52,12 +52,12 @@ public class VehicleSetup : MonoBehaviour
 	void SetStartPosition()
 	{		
 		GameObject startingPosition = null;
-		GameObject[] tmp = GameObject.FindGameObjectsWithTag("StartLocation");
+		GameObject[] startLocations = GameObject.FindGameObjectsWithTag("StartLocation");
 		
-		List<GameObject> searchTags = new List<GameObject>();
+		List<GameObject> otherSpots = new List<GameObject>();
 		List<StartPosition> podiums = new List<StartPosition>();
 
-		foreach (GameObject go in tmp)
+		foreach (GameObject go in startLocations)
 		{
 			StartPosition p = go.GetComponent<StartPosition>();
 			
@@ -72,12 +72,12 @@ public class VehicleSetup : MonoBehaviour
 			}
 			else
 			{
-				searchTags.Add(go);
+				otherSpots.Add(go);
 			}
 		}
 
 		//Find me any available podium spots, if any
-		GameObject podiumSpot = null;
+		GameObject spot = null;
 		
 		if (podiums.Count > 0)
 		{
@@ -88,7 +88,7 @@ public class VehicleSetup : MonoBehaviour
 			{
 				if (p.rank == Levels.standings.GetRank(ci.vehicleID))
 				{
-					podiumSpot = p.gameObject;
+					spot = p.gameObject;
 				}
 			}
 			
@@ -97,26 +97,26 @@ public class VehicleSetup : MonoBehaviour
 			StartCoroutine("WaitAndFreeze");
 		}
 		
-		if (podiumSpot == null)
+		if (spot == null)
 		{
 			if (gameObject.tag == "Player" && startingPosition != null)
 			{
-				podiumSpot = startingPosition;
+				spot = startingPosition;
 			}
-			else if (searchTags.Count > 0)
+			else if (otherSpots.Count > 0)
 			{
-				podiumSpot = Utils.PickRandom(searchTags);
+				spot = Utils.PickRandom(otherSpots);
 			}
 		}
 		
-		if (podiumSpot != null)
+		if (spot != null)
 		{
 			// The tag is cleared before Destroy, because Destroy takes effect at the end of the
 			// frame and another car placed in the same frame would otherwise find this spot again.
-			podiumSpot.tag = string.Empty;
-			transform.position = podiumSpot.transform.position;
-			transform.rotation = podiumSpot.transform.rotation;
-			Destroy(podiumSpot);
+			spot.tag = string.Empty;
+			transform.position = spot.transform.position;
+			transform.rotation = spot.transform.rotation;
+			Destroy(spot);
 		}
 		
 		_initialized = true;

@@ -429,9 +429,9 @@ public class WheelControl : MonoBehaviour, SuspensionData
 			//the same as above, but for sideways:
 
 			float sidePower = relativeVelocity.x;
-			float s = Mathf.Lerp(sideSlipFriction, settings.sidewaysSlipFriction, sideSlip * sideSlip);
-			s = Mathf.Lerp(s, s * extSusp, settings.compressionFrictionFactor);
-			usedSideFriction = Mathf.Lerp(usedSideFriction, s, Time.fixedDeltaTime / settings.frictionSmoothing);
+			float sideFriction = Mathf.Lerp(sideSlipFriction, settings.sidewaysSlipFriction, sideSlip * sideSlip);
+			sideFriction = Mathf.Lerp(sideFriction, sideFriction * extSusp, settings.compressionFrictionFactor);
+			usedSideFriction = Mathf.Lerp(usedSideFriction, sideFriction, Time.fixedDeltaTime / settings.frictionSmoothing);
 			sideForce = trans.TransformDirection(new Vector3 (-sidePower, 0.0f, 0.0f)) * usedSideFriction;
 			sideSlip = Mathf.Lerp(sideForce.magnitude / settings.sidewaysSlipForce, sidePower / settings.sidewaysSlipVelocity, settings.sidewaysStiffnessFactor);
 						
@@ -466,7 +466,7 @@ public class WheelControl : MonoBehaviour, SuspensionData
 				} 
 				
 				//apply forces to the parent rigidbody
-				Vector3 l;
+				Vector3 force;
 				
 				//the fluff friction of the wheel is mostly applied when the
 				//car is braking, but since we're putting the brakes on, we
@@ -475,14 +475,14 @@ public class WheelControl : MonoBehaviour, SuspensionData
 				{
 					// Braking replaces the slip model with drag against the heading of
 					// sqrt(speed)*5, so 16 m/s gives 20.
-					l = new Vector3(trans.forward.x, 0.0f, trans.forward.z) * -Mathf.Sqrt(_currentGroundSpeed) * 5.0f + fSdampForce;
+					force = new Vector3(trans.forward.x, 0.0f, trans.forward.z) * -Mathf.Sqrt(_currentGroundSpeed) * 5.0f + fSdampForce;
 				}
 				else
 				{
-					l = ffSlipForce + sideForce + fSdampForce + dForce;
+					force = ffSlipForce + sideForce + fSdampForce + dForce;
 				}
 				
-				parent.AddForceAtPosition(l, hit.point);
+				parent.AddForceAtPosition(force, hit.point);
 				
 				//the torque applied to the wheel axis by the engine
 				if (driven)

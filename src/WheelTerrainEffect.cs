@@ -36,20 +36,20 @@ public class WheelTerrainEffect : MonoBehaviour
 	/// </summary>
 	public void SetEffectData(float[] terrainInfo, Vector3 velocity)
 	{	
-		float test = 0.0f;
+		float coverage = 0.0f;
 		
 		foreach (int i in splatIndices)
 		{
-			test += terrainInfo[i];
+			coverage += terrainInfo[i];
 		}
 		
-		if (test > effectTreshold)
+		if (coverage > effectTreshold)
 		{
 			float speed = velocity.magnitude;
 			
 			if (speed > velocityTreshold)
 			{
-				float effectStrength = Mathf.Clamp(speed / maxVelocity, 0.0f, 1.0f) * test;
+				float effectStrength = Mathf.Clamp(speed / maxVelocity, 0.0f, 1.0f) * coverage;
 				SetEffectStrength(effectStrength);
 			}
 			else
