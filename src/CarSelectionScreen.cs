@@ -306,7 +306,7 @@ public class CarSelectionScreen : MonoBehaviour
             cars[selection].gameObject.SetActiveRecursively(true);
             cars[selection].transform.parent = carParent;
             cars[selection].transform.localPosition = Vector3.zero;
-            cars[selection].transform.localRotation = new Quaternion(0, 0, 0, 1);
+            cars[selection].transform.localRotation = Quaternion.identity;
 			Transform plane = Utils.FindTagged(cars[selection].gameObject, "Plane").transform;
 			// Places the reflection as the mirror image of the car across its tagged plane.
 			Utils.MirrorTransform(new Plane(plane.up, plane.position), cars[selection].transform, reflections[selection].transform);
@@ -391,9 +391,9 @@ public class CarSelectionScreen : MonoBehaviour
 	{
 		statsFlyIn.BeginAnimate();
 		Master2D.Image("STATS");
-		Master2D.TextWithDropShadow("STAT_ACCEL_TITLE", translator.Translate("Acceleration"), statsStyle, Color.black, new Vector2(1, 1));
-		Master2D.TextWithDropShadow("STAT_SPEED_TITLE", translator.Translate("Speed"), statsStyle, Color.black, new Vector2(1, 1));
-		Master2D.TextWithDropShadow("STAT_HANDLING_TITLE", translator.Translate("Handling"), statsStyle, Color.black, new Vector2(1, 1));
+		Master2D.TextWithDropShadow("STAT_ACCEL_TITLE", translator.Translate("Acceleration"), statsStyle, Color.black, Vector2.one);
+		Master2D.TextWithDropShadow("STAT_SPEED_TITLE", translator.Translate("Speed"), statsStyle, Color.black, Vector2.one);
+		Master2D.TextWithDropShadow("STAT_HANDLING_TITLE", translator.Translate("Handling"), statsStyle, Color.black, Vector2.one);
 						
 		DrawStatBar(cars[selection].GetComponent<CarInterface>().accelleration, "STAT_ACCEL_BAR", "STAT_ACCEL_TITLE", "Translate");
 		DrawStatBar(cars[selection].GetComponent<CarInterface>().speed, "STAT_SPEED_BAR", "STAT_SPEED_TITLE", "Translate");

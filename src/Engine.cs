@@ -325,7 +325,7 @@ public class Engine : MonoBehaviour
 		// player creeps forward at 0.1 and AI karts stand still.
 		if (!RacePhase.inProgress && wheelsBlocked && !rb.isKinematic)
 		{
-			Vector3 targetVelocity = vehicleSetup.controlType == CarControlType.Player ? transform.forward * 0.1f : transform.forward * 0f;
+			Vector3 targetVelocity = vehicleSetup.controlType == CarControlType.Player ? transform.forward * 0.1f : Vector3.zero;
 			targetVelocity.y = rb.velocity.y;
 			rb.velocity = targetVelocity;
 		}

@@ -423,7 +423,7 @@ public class HUD : MonoBehaviour
 		Timer timer = new Timer(0.2f);
 		float scaleUp = 1.5f;
 		Color myCol = new Color();
-		Color source = Color.white * 0f;
+		Color source = Color.clear;
 		Color dest = Color.white;
 
 		while (timer)

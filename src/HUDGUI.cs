@@ -349,8 +349,8 @@ public class HUDGUI : MonoBehaviour {
 					GUI.color = new Color(1f,1f,1f,p.alpha);
 					Rect r = Master2D.Rectangle("SMIRK_POPUP");
 					r.y += p.bounce.y;
-					Master2D.TextWithOutline(r, p.text, popupStyle, Color.black, new Vector2[]{new Vector2(1f, 1f)});
-					GUI.color = new Color(1f,1f,1f,1f);
+					Master2D.TextWithOutline(r, p.text, popupStyle, Color.black, new Vector2[]{Vector2.one});
+					GUI.color = Color.white;
 				}
 			}
 			if(popupAlpha > 0) {
@@ -358,7 +358,7 @@ public class HUDGUI : MonoBehaviour {
 				Rect r2 = Master2D.Rectangle("LAP_POPUP");
 				r2.y += bounce.y;
 				GUI.Label(r2, popupString, lapPopupStyle);
-				GUI.color = new Color(1f,1f,1f,1f);
+				GUI.color = Color.white;
 			}
 			// The warning is suppressed under results and overview.
 			if(!showResults && !showOverview && showWrongWay) {
@@ -366,7 +366,7 @@ public class HUDGUI : MonoBehaviour {
 				// Alpha pulses between 0.5 and 0.9.
 				GUI.color = new Color(1f,1f,1f,0.5f + Mathf.PingPong(Time.time, 0.4f));
 				Master2D.Image("PRESS_R_TO_RESPAWN");
-				GUI.color = new Color(1f,1f,1f,1f);
+				GUI.color = Color.white;
 			}
 		}
 

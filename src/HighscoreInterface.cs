@@ -8,7 +8,7 @@ using System.Collections;
 public class HighscoreInterface : MonoBehaviour {
 	public Highscores highscores;
 	Vector2 scroll;
-	Vector2 scrollPos = new Vector2(0, 0);
+	Vector2 scrollPos = Vector2.zero;
 	public Texture2D evenBG;
 	public Texture2D oddBG;
 	public float pixelsPerSecond = 200;
@@ -57,11 +57,11 @@ public class HighscoreInterface : MonoBehaviour {
 		int rows = Master2D.GetRowCount("TABLE");		
 		
 		Rect r = Master2D.Rectangle("HEADER", 0, 0);
-		Master2D.TextWithDropShadow(r, translator.Translate("rank"), headerLeft, Color.black, new Vector2(1f, 1f));
+		Master2D.TextWithDropShadow(r, translator.Translate("rank"), headerLeft, Color.black, Vector2.one);
 		r = Master2D.Rectangle("HEADER", 1, 0);
-		Master2D.TextWithDropShadow(r, translator.Translate("name"), headerMiddle, Color.black, new Vector2(1f, 1f));
+		Master2D.TextWithDropShadow(r, translator.Translate("name"), headerMiddle, Color.black, Vector2.one);
 		r = Master2D.Rectangle("HEADER", 2, 0);
-		Master2D.TextWithDropShadow(r, translator.Translate("score"), headerRight, Color.black, new Vector2(1f, 1f));
+		Master2D.TextWithDropShadow(r, translator.Translate("score"), headerRight, Color.black, Vector2.one);
 		
 		Rect mainRect = Master2D.Rectangle("TABLE");
 		

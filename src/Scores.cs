@@ -23,8 +23,8 @@ public class Scores : MonoBehaviour
 			// The unlock fires only when both of these named levels are finished, and only on the
 			// finish that completes the pair.
 			if((lvl == "BikiniBottom" || lvl == "Central Park Zoo")
-				&& EncryptedPrefs.Get("_lf_BikiniBottom", "u") == "f"
-				&& EncryptedPrefs.Get("_lf_Central Park Zoo", "u") == "f")
+				&& EncryptedPrefs.Get(levelTag + "BikiniBottom", "u") == "f"
+				&& EncryptedPrefs.Get(levelTag + "Central Park Zoo", "u") == "f")
 			{
 				InformUnlock(lvl);
 			}
