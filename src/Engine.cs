@@ -249,8 +249,7 @@ public class Engine : MonoBehaviour
 			{
 				// Feedback from grounded wheels is added back into the motor speed, scaled down by
 				// the current torque.
-				float newMotorSpeed = wheel.motorFeedback / motorTorque;
-				motorSpeed += newMotorSpeed;
+				motorSpeed += wheel.motorFeedback / motorTorque;
 			}
 		}
 	}

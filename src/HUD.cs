@@ -415,9 +415,8 @@ public class HUD : MonoBehaviour
 		// The glow material is pushed over the icon's own material and popped once both 0.2 s
 		// phases have finished.
 		Material glow = Utils.PushMaterial(iconRenderer, glowMaterial);
-		Texture texture = iconRenderer.sharedMaterial.mainTexture;
 
-		glow.mainTexture = texture;
+		glow.mainTexture = iconRenderer.sharedMaterial.mainTexture;
 		itemIcon.UpdatePosition();
 
 		Timer timer = new Timer(0.2f);

@@ -132,8 +132,7 @@ public class Highscores : MonoBehaviour {
 	/// The score and level are kept for UploadKey, which sends them later.
 	/// </summary>
 	public void SubmitScore(int score, int level) {
-		string log = "Submitting '"+score+"' of username '"+Unity3dProxy.userNameToSend+" to External...";
-		submitStatusText = log;
+		submitStatusText = "Submitting '"+score+"' of username '"+Unity3dProxy.userNameToSend+" to External...";
 		submitScore = score;
 		submitLevel = level;
 		Application.ExternalCall("Unity3dProxy.doSubmitHighScore",Unity3dProxy.gameIdToLoad, submitScore, Unity3dProxy.userNameToSend);

@@ -104,14 +104,14 @@ public class Missile : ItemController
         if (tgt == null)
             return src.activeCurve;
 
-        Vector3 srcPoint = closest, tgtPoint;
+        Vector3 tgtPoint;
         float tgtT;
         tgtPoint = tgt.activeCurve.ClosestPointOnCurve(trans.position, 40, out tgtT);
 
         // The target's curve is used only when both curves give the same closest point, which
         // means they overlap at the missile's position. Otherwise the missile stays on the
         // shooter's curve.
-        if (Utils.ApproximatelyEqual(srcPoint, tgtPoint))
+        if (Utils.ApproximatelyEqual(closest, tgtPoint))
         {
             t = tgtT;
             return tgt.activeCurve;

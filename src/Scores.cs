@@ -51,9 +51,7 @@ public class Scores : MonoBehaviour
 
 	public static bool IsLevelFinished(string levelName)
 	{
-		bool rVal = true;
-		rVal = rVal && EncryptedPrefs.Get(levelTag + levelName, "u") == "f";
-		return rVal;
+		return EncryptedPrefs.Get(levelTag + levelName, "u") == "f";
 	}
 
 	public static void SubscribeToUnlocks(GameObject go) {

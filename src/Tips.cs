@@ -34,10 +34,9 @@ public class Tips : MonoBehaviour
 			}
 		}
 
-		List<string> shuffled = generalTips.tipIDs;
 		// Shuffle empties the list it receives, so the serialized general tips are consumed here
 		// and a second call would find none.
-		shuffled = Shuffle(shuffled);
+		List<string> shuffled = Shuffle(generalTips.tipIDs);
 
 		if(levelChosenTips.Count > 0)
 		{
@@ -51,9 +50,8 @@ public class Tips : MonoBehaviour
 
 		for(int i = 0; i < allTips.Count; ++i)
 		{
-			var s = allTips[i];
 			// Each entry gets the translated "TIP" prefix before its own text.
-			allTips[i] = translator.Translate("TIP") + translator.Translate(s);
+			allTips[i] = translator.Translate("TIP") + translator.Translate(allTips[i]);
 		}
 
 		if(sorting == TipSorting.levelTipsPlusGeneralInRandomOrder){
