@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class Issue2SharedTests
+public class SharedTests
 {
 	[Fact]
 	public void RealTimeTimersRunWhilePausedAndScaledOnesStop()

@@ -1,9 +1,9 @@
-// Issue 3: the menu screens (loading, track selection, car selection, level loading), from the start.
+// The menu screens (loading, track selection, car selection, level loading), from the start.
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Issue3MenuTests
+public class MenuTests
 {
 	// The widths of the textures of that name drawn in the last frame, in drawing order.
 	static float[] Widths(string texture)

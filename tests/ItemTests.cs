@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class Issue5ItemTests
+public class ItemTests
 {
 	const int Rocket = 0, Missile = 1, Goo = 2;
 

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class Issue7EffectsTests
+public class EffectsTests
 {
 	static T Field<T>(object o, string name)
 	{

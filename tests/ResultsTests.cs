@@ -1,10 +1,10 @@
-// Issue 6: the score, the cup, the podium, the unlock and the highscore table, from the start.
+// The score, the cup, the podium, the unlock and the highscore table, from the start.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Issue6ResultsTests
+public class ResultsTests
 {
 	static string Run(params string[] commands) { return TestGame.Run(commands); }
 

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-public class Issue4RaceTests
+public class RaceTests
 {
 	static RacePhase Race()
 	{
