@@ -84,8 +84,7 @@ namespace UnityEngine
 			posts.Clear();
 			foreach (Action a in todo)
 				Guard(a, "Host.Post");
-			Load[] queued = loads.ToArray();
-			foreach (Load l in queued)
+			foreach (Load l in loads.ToArray())
 			{
 				loads.Remove(l);
 				LoadNow(l);
